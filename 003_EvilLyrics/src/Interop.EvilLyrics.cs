@@ -59,16 +59,57 @@ namespace EvilLyrics {
         [DispId(1610809354)]
         [MethodImplAttribute(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
         public virtual extern void SetTrayMode([InAttribute()] [OutAttribute()] ref bool ToTray);
+        
+        [DispId(1073938432)]
+        public virtual extern string ArtistName {
+            [DispId(1073938432)]
+            [MethodImplAttribute(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
+            [return: MarshalAsAttribute(UnmanagedType.BStr)]
+            get;
+            [DispId(1073938432)]
+            [MethodImplAttribute(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
+            [param: InAttribute()]
+            [param: MarshalAsAttribute(UnmanagedType.BStr)]
+            set;
+        }
+        
+        [DispId(1073938433)]
+        public virtual extern string SongName {
+            [DispId(1073938433)]
+            [MethodImplAttribute(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
+            [return: MarshalAsAttribute(UnmanagedType.BStr)]
+            get;
+            [DispId(1073938433)]
+            [MethodImplAttribute(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
+            [param: InAttribute()]
+            [param: MarshalAsAttribute(UnmanagedType.BStr)]
+            set;
+        }
+        
+        [DispId(1073938434)]
+        public virtual extern bool Registered {
+            [DispId(1073938434)]
+            [MethodImplAttribute(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
+            get;
+            [DispId(1073938434)]
+            [MethodImplAttribute(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
+            [param: InAttribute()]
+            set;
+        }
+        
+        public virtual extern event __LyricsRequest_LyricsStatusEventHandler LyricsStatus;
+        
+        public virtual extern event __LyricsRequest_LyricsReceivedEventHandler LyricsReceived;
     }
     
     /// <summary>
     /// This interface adds the ArtistName, SongName and Registered properties, which _LyricsRequest
-    /// and LyricsRequestClass don't declare.
+    /// doesn't declare.
     /// </summary>
     [ComImportAttribute()]
     [GuidAttribute("3C9A2529-A55E-40E4-8C0B-ADDEC0516C07")]
     [TypeLibTypeAttribute(((short)(16)))]
-    public interface LyricsRequest___v0 {
+    public interface LyricsRequest {
         
         [DispId(1610809344)]
         [MethodImplAttribute(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
@@ -211,6 +252,19 @@ namespace EvilLyrics {
         [DispId(2)]
         [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
         void LyricsReceived([InAttribute()] [MarshalAsAttribute(UnmanagedType.BStr)] string LyricsText, [InAttribute()] bool TrustedSource);
+    }
+    
+    /// <summary>
+    /// The events of __LyricsRequest as .NET events; __LyricsRequest_EventProvider connects them.
+    /// </summary>
+    [ComEventInterfaceAttribute(typeof(__LyricsRequest), typeof(__LyricsRequest_EventProvider))]
+    [TypeLibTypeAttribute(((short)(16)))]
+    [ComVisibleAttribute(false)]
+    public interface __LyricsRequest_Event {
+        
+        event __LyricsRequest_LyricsStatusEventHandler LyricsStatus;
+        
+        event __LyricsRequest_LyricsReceivedEventHandler LyricsReceived;
     }
     
     /// <summary>

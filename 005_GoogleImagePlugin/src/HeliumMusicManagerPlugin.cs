@@ -54,7 +54,7 @@ namespace GoogleImagePlugin
 	                imageInfo.Width = (int)image.Width;
 	                imageInfo.Height = (int)image.Height;
                     // Artist searches are also tagged as album covers.
-                    imageInfo.ImageType = (byte)BradevexImageMatchInfo.BradevexImageTypes.AlbumCover;
+                    imageInfo.ImageType = (byte)BradevexPictureType.Front;
 	                imageInfo.Source = "Google";
 					// The host returns false to stop the loop; later matches are never downloaded.
 					bool result = callback.NotifyClient(imageInfo);

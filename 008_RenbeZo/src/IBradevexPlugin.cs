@@ -74,7 +74,12 @@ namespace RenbeZo
 	public enum BradevexPluginType
 	{
 		ExternalPlugin,
-		InternalPlugin
+		InternalPlugin,
+		AlbumTag,
+		DownloaderMulti,
+		TrackInformation,
+		MultiDownloader,
+		NONE
 	};    
 
 	/// <summary>

@@ -73,7 +73,7 @@ namespace LastFmPlugin
 						imageInfo.Description = artist;
 					imageInfo.Width = imageWidth;
 					imageInfo.Height = imageHeight;
-					imageInfo.ImageType = (byte) BradevexSearchImageIndex.FrontCover;
+					imageInfo.ImageType = (byte) BradevexPictureType.Front;
 					imageInfo.Source = "Last.fm";
 				    return callback.NotifyClient( imageInfo  );
 				} 

@@ -120,7 +120,7 @@ namespace LastFmPlugin
 				
 				foreach (var item in query2) 
 				{
-				    res.Artist.RelationList.Add( new RenbeZo.RelationItem ( item.name , (int)eArtistRelationType.Similar));
+				    res.Artist.RelationList.Add( new RenbeZo.RelationItem ( item.name , RelationTypes.relationTypeSimilarArtists));
 				}				
 		    }
 
