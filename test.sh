@@ -3,5 +3,5 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
-dotnet build BackEnd.sln
+dotnet build BackEnd.slnx
 dotnet test tests/Tests.csproj --no-build

@@ -12,7 +12,7 @@ namespace BackEnd.Tests
             get
             {
                 string dir = System.AppDomain.CurrentDomain.BaseDirectory;
-                while (!File.Exists(Path.Combine(dir, "BackEnd.sln")))
+                while (!File.Exists(Path.Combine(dir, "BackEnd.slnx")))
                     dir = Path.GetDirectoryName(dir);
                 return dir;
             }
