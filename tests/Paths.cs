@@ -1,4 +1,10 @@
+using System;
 using System.IO;
+using System.Net;
+using Xunit;
+
+// The stand-in, the plugins' settings and the temp folder are shared: the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace BackEnd.Tests
 {
@@ -11,7 +17,7 @@ namespace BackEnd.Tests
         {
             get
             {
-                string dir = System.AppDomain.CurrentDomain.BaseDirectory;
+                string dir = AppDomain.CurrentDomain.BaseDirectory;
                 while (!File.Exists(Path.Combine(dir, "BackEnd.slnx")))
                     dir = Path.GetDirectoryName(dir);
                 return dir;
@@ -21,6 +27,28 @@ namespace BackEnd.Tests
         public static string Plugins
         {
             get { return Path.Combine(Path.Combine(Root, "build"), "plugins"); }
+        }
+    }
+
+    /// <summary>
+    /// The web services stand-in, started once in this process on a free loopback port and made
+    /// the proxy of every web request.
+    /// </summary>
+    static class StandIn
+    {
+        private static WebServices.Server server;
+
+        public static WebServices.Server Start()
+        {
+            lock (typeof(StandIn))
+            {
+                if (server == null)
+                {
+                    server = WebServices.Server.Start(0);
+                    WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + server.Port);
+                }
+                return server;
+            }
         }
     }
 }

@@ -104,7 +104,7 @@ namespace LastFmPlugin
 				// Keeps only matches strictly above 0.6: 0.61 passes, 0.6 does not. Every artist
 				// element needs a match element, or the filter throws.
 				var query2 = from artists in xdoc.Descendants("artist")
-											  .Where((artists) => float.Parse(artists.Element("match").Value, ni)  > 0.6) 
+											  .Where((artists) => float.Parse(artists.Element("match").Value, ni)  > 0.6f) 
                              select new 
                              {
                              	name = artists.Element("name").Value,

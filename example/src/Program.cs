@@ -13,6 +13,10 @@ namespace Example
             Dictionary<string, Func<string[], int>> commands = new Dictionary<string, Func<string[], int>>();
             commands["plugins"] = Plugins.Run;
             commands["lyrics"] = Lyrics.Run;
+            commands["images"] = Images.Run;
+            commands["lookup"] = Lookup.Run;
+            commands["configure"] = Configure.Run;
+            commands["picture"] = Configure.Picture;
 
             if (args.Length == 0 || !commands.ContainsKey(args[0]))
             {
