@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using System.Xml.Linq;
 using RenbeZo;
 
@@ -20,6 +21,20 @@ namespace BackEnd.Tests
                 if (manager.GetPlugin(i).PluginName == pluginName)
                     index = i;
             return manager;
+        }
+
+        /// <summary>
+        /// Sets one of a plugin's settings (the "Default" of its settings class, in the plugin's
+        /// own assembly) and returns the value it had.
+        /// </summary>
+        public static object Setting(BradevexPluginManager manager, int index, string settingsClass, string name, object value)
+        {
+            Assembly plugin = Assembly.LoadFile(manager.GetPlugin(index).Filename);
+            object settings = plugin.GetType(settingsClass).GetProperty("Default").GetValue(null, null);
+            PropertyInfo property = settings.GetType().GetProperty(name);
+            object old = property.GetValue(settings, null);
+            property.SetValue(settings, value, null);
+            return old;
         }
 
         /// <summary>

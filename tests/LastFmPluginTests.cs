@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Xml.Linq;
 using RenbeZo;
 using Xunit;
@@ -66,11 +65,8 @@ namespace BackEnd.Tests
         {
             int lastFm;
             BradevexPluginManager manager = Client.Manager(out lastFm, "LastFm Plug-in");
-            // The plugin's settings, as its own assembly holds them: 2 is German.
-            Assembly plugin = Assembly.LoadFile(manager.GetPlugin(lastFm).Filename);
-            object settings = plugin.GetType("LastFmPlugin.LastFmPluginConfig").GetProperty("Default").GetValue(null, null);
-            PropertyInfo languageIndex = settings.GetType().GetProperty("LanguageIndex");
-            languageIndex.SetValue(settings, 2, null);
+            // 2 is German.
+            Client.Setting(manager, lastFm, "LastFmPlugin.LastFmPluginConfig", "LanguageIndex", 2);
             try
             {
                 List<KeyValuePair<string, string>> items = Client.Items(manager.GetArtistSearch(lastFm, "Mara Velde", 0));
@@ -84,7 +80,7 @@ namespace BackEnd.Tests
             }
             finally
             {
-                languageIndex.SetValue(settings, 0, null);
+                Client.Setting(manager, lastFm, "LastFmPlugin.LastFmPluginConfig", "LanguageIndex", 0);
             }
         }
     }

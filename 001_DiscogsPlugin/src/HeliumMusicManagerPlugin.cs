@@ -76,16 +76,15 @@ namespace DiscogsPlugin
             int CD = -1;
             int Track = -1;
 
-            // A dash means a disc-track position such as "CD1-01"; the disc part is everything
-            // before the character preceding the dash, so "1-05" gives "1"... wait: IndexOf('-')
-            // is 1, minus 1 is 0, raised to 1, so the disc text is "1" and the track text is "05".
+            // A dash means a disc-track position such as "1-05": the disc text is everything
+            // before the dash ("1") and the track text everything after it ("05").
             if (workingString.Contains('-'))
             {
-                // The cut ends one character before the dash, so "12-03" yields disc text "1", not
-                // "12"; "CD1-01" yields "CD", which fails to parse and leaves CD at -1.
-                int indx = workingString.IndexOf('-') - 1;
+                // "12-03" yields disc text "12"; "CD1-01" yields "CD1", which fails to parse and
+                // leaves CD at -1.
+                int indx = workingString.IndexOf('-');
                 // Raising the index to 1 keeps Substring from taking an empty string when the dash
-                // sits at position 0 or 1.
+                // sits at position 0.
                 if (indx < 1)
                 {
                     indx = 1;
@@ -100,7 +99,7 @@ namespace DiscogsPlugin
             }
             else if (trackNumber.Contains('.'))
             {
-                int indx = workingString.IndexOf('.') - 1;
+                int indx = workingString.IndexOf('.');
                 if (indx < 1)
                 {
                     indx = 1;
@@ -1081,7 +1080,7 @@ namespace DiscogsPlugin
 
                     foreach (var item in akas)
                     {
-                        mRes.Artist.RelationList.Add(new RelationItem(fixArtist(item.name), RelationType.Aka));
+                        mRes.Artist.RelationList.Add(new RelationItem(fixArtist(item.name), RelationTypes.relationTypeAka));
                     }
                 }
 
@@ -1092,7 +1091,7 @@ namespace DiscogsPlugin
 
                     foreach (var item in members)
                     {
-                        mRes.Artist.RelationList.Add(new RelationItem(fixArtist(item.name), RelationType.PerformingMember));
+                        mRes.Artist.RelationList.Add(new RelationItem(fixArtist(item.name), RelationTypes.relationTypeGroupMembers));
                     }
                 }
 
@@ -1103,7 +1102,7 @@ namespace DiscogsPlugin
 
                     foreach (var item in memberOfs)
                     {
-                        mRes.Artist.RelationList.Add(new RelationItem(fixArtist(item.name), RelationType.MemberOf));
+                        mRes.Artist.RelationList.Add(new RelationItem(fixArtist(item.name), RelationTypes.relationTypeMemberOf));
                     }
                 }
 

@@ -23,16 +23,16 @@ namespace Example
             switch (args[2])
             {
                 case "track":
-                    search = manager.GetTrackInformationSearch(i, args[3], args[4], args[5], 1);
+                    search = manager.GetTrackInformationSearch(i, args[3], args[4], args[5], 0);
                     break;
                 case "artist":
-                    search = manager.GetArtistSearch(i, args[3], 1);
+                    search = manager.GetArtistSearch(i, args[3], 0);
                     break;
                 case "lyrics":
-                    search = manager.GetLyricsSearch(i, args[3], args[4], 1);
+                    search = manager.GetLyricsSearch(i, args[3], args[4], 0);
                     break;
                 case "audiocd":
-                    search = manager.GetAudioCDSearch(i, args[3], 1);
+                    search = manager.GetAudioCDSearch(i, args[3], 0);
                     break;
                 case "review":
                     Console.WriteLine(manager.GetAlbumReview(i, args[3], args[4]));

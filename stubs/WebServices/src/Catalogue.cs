@@ -38,7 +38,15 @@ namespace WebServices
         /// </summary>
         public IEnumerable<XElement> PictureSets
         {
-            get { return Artists.Concat(Releases).Where(item => item.Elements("image").Any()); }
+            get { return Artists.Concat(Releases).Where(item => Pictures(item).Any()); }
+        }
+
+        /// <summary>
+        /// The item's pictures, without the typed images that only Discogs hands out.
+        /// </summary>
+        public static IEnumerable<XElement> Pictures(XElement item)
+        {
+            return item.Elements("image").Where(i => i.Attribute("type") == null);
         }
 
         public XElement FindArtist(string name)
@@ -97,12 +105,12 @@ namespace WebServices
 
         public static XElement Largest(XElement item)
         {
-            return item.Elements("image").OrderByDescending(i => Size(i)).First();
+            return Pictures(item).OrderByDescending(i => Size(i)).First();
         }
 
         public static XElement Smallest(XElement item)
         {
-            return item.Elements("image").OrderBy(i => Size(i)).First();
+            return Pictures(item).OrderBy(i => Size(i)).First();
         }
 
         private static int Size(XElement image)

@@ -26,15 +26,23 @@ namespace WebServices
             XElement image = catalogue.FindImage(request.Url);
             if (image == null)
                 return null;
+            return Draw(int.Parse(Catalogue.Attr(image, "width")), int.Parse(Catalogue.Attr(image, "height")), request.Url);
+        }
+
+        /// <summary>
+        /// A blank picture of that size, in the format that the URL's extension names.
+        /// </summary>
+        public static Response Draw(int width, int height, Uri url)
+        {
             ImageFormat format = ImageFormat.Jpeg;
             string type = "image/jpeg";
-            switch (Path.GetExtension(request.Url.AbsolutePath).ToLowerInvariant())
+            switch (Path.GetExtension(url.AbsolutePath).ToLowerInvariant())
             {
                 case ".png": format = ImageFormat.Png; type = "image/png"; break;
                 case ".gif": format = ImageFormat.Gif; type = "image/gif"; break;
                 case ".bmp": format = ImageFormat.Bmp; type = "image/bmp"; break;
             }
-            using (Bitmap bitmap = new Bitmap(int.Parse(Catalogue.Attr(image, "width")), int.Parse(Catalogue.Attr(image, "height"))))
+            using (Bitmap bitmap = new Bitmap(width, height))
             using (MemoryStream stream = new MemoryStream())
             {
                 using (Graphics graphics = Graphics.FromImage(bitmap))

@@ -60,7 +60,7 @@ namespace WebServices
 
         private static IEnumerable<XElement> Images(XElement item)
         {
-            return item == null ? new XElement[0] : item.Elements("image")
+            return item == null ? new XElement[0] : Catalogue.Pictures(item)
                 .Select(i => new XElement("image", new XAttribute("size", Catalogue.Attr(i, "size")), Catalogue.Attr(i, "url")));
         }
 

@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
+using System.IO.Compression;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -77,6 +78,7 @@ namespace WebServices
             new Google(this);
             new MusicBrainz(this);
             new LastFm(this);
+            new Discogs(this);
             listener = new TcpListener(IPAddress.Loopback, port);
         }
 
@@ -156,6 +158,8 @@ namespace WebServices
                     {
                         response = Response.Text(500, "text/plain", ex.ToString());
                     }
+                    if ((request.Headers["Accept-Encoding"] ?? "").Contains("gzip"))
+                        Compress(response);
                     WriteResponse(stream, response);
                 }
                 catch (IOException)
@@ -222,6 +226,20 @@ namespace WebServices
                 }
             }
             return request;
+        }
+
+        /// <summary>
+        /// The body compressed with gzip, for a request that asks for it.
+        /// </summary>
+        private static void Compress(Response response)
+        {
+            using (MemoryStream packed = new MemoryStream())
+            {
+                using (GZipStream gzip = new GZipStream(packed, CompressionMode.Compress))
+                    gzip.Write(response.Body, 0, response.Body.Length);
+                response.Body = packed.ToArray();
+            }
+            response.Headers["Content-Encoding"] = "gzip";
         }
 
         private static void WriteResponse(Stream stream, Response response)
