@@ -21,8 +21,7 @@ namespace ImGenPUID
 		[DllImport("libofa.dll", EntryPoint="ofa_get_version", CallingConvention=CallingConvention.Cdecl)]
 		public static extern void OfaGetVersion(IntPtr major, IntPtr minor, IntPtr rev);
 		[DllImport("libofa.dll", EntryPoint="ofa_create_print", CharSet=CharSet.Ansi, ExactSpelling=true, CallingConvention=CallingConvention.Cdecl)]
-		[return: MarshalAs(UnmanagedType.LPStr)]
-		public static extern string OfaCreatePrint(byte[] data, int byteOrder, int size, int sRate, int stereo);
+		public static extern IntPtr OfaCreatePrint(byte[] data, int byteOrder, int size, int sRate, int stereo);
 		private void Debug(string text)
 		{
             Console.WriteLine(text);
@@ -150,7 +149,8 @@ namespace ImGenPUID
                     }
                     // The size passed is in 16-bit samples (bytes >> 1), counted across all
                     // channels. The stereo flag is 1 only for two channels.
-                    fingerprint = PUIDExtractor.OfaCreatePrint(data, 0, (int)(((long)dataSize) >> 1), sampleRate, (channels == 2) ? 1 : 0);
+                    // The print stays in libofa's own buffer: it is copied, never freed here.
+                    fingerprint = Marshal.PtrToStringAnsi(PUIDExtractor.OfaCreatePrint(data, 0, (int)(((long)dataSize) >> 1), sampleRate, (channels == 2) ? 1 : 0));
                     duration = durationMs;
                 }
                 catch (Exception)

@@ -17,6 +17,8 @@ namespace Example
             commands["lookup"] = Lookup.Run;
             commands["configure"] = Configure.Run;
             commands["picture"] = Configure.Picture;
+            commands["puid"] = Puid.Run;
+            commands["scrobble"] = Scrobble.Run;
 
             if (args.Length == 0 || !commands.ContainsKey(args[0]))
             {

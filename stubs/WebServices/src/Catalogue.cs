@@ -62,6 +62,15 @@ namespace WebServices
             return Root.Descendants().FirstOrDefault(e => mbid.Length > 0 && Attr(e, "mbid") == mbid);
         }
 
+        /// <summary>
+        /// The password of the service's user, or null for an unknown user.
+        /// </summary>
+        public string Password(string service, string name)
+        {
+            XElement user = Root.Elements("user").FirstOrDefault(u => Attr(u, "service") == service && Attr(u, "name") == name);
+            return user == null ? null : Attr(user, "password");
+        }
+
         public XElement FindImage(Uri url)
         {
             string plain = url.GetLeftPart(UriPartial.Path);

@@ -67,7 +67,8 @@ namespace WebServices
     public class Server
     {
         private readonly TcpListener listener;
-        private readonly Dictionary<string, Handler> services = new Dictionary<string, Handler>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, List<Handler>> services = new Dictionary<string, List<Handler>>(StringComparer.OrdinalIgnoreCase);
+        private readonly List<string> records = new List<string>();
         public readonly Catalogue Catalogue;
 
         public Server(Catalogue catalogue, int port)
@@ -79,6 +80,9 @@ namespace WebServices
             new MusicBrainz(this);
             new LastFm(this);
             new Discogs(this);
+            new MusicDns(this);
+            new Scrobbler(this);
+            new Twitter(this);
             listener = new TcpListener(IPAddress.Loopback, port);
         }
 
@@ -101,9 +105,36 @@ namespace WebServices
             get { return ((IPEndPoint)listener.LocalEndpoint).Port; }
         }
 
+        /// <summary>
+        /// Adds a handler for the host; a host's handlers are asked in turn until one answers.
+        /// </summary>
         public void Register(string host, Handler handler)
         {
-            services[host] = handler;
+            if (!services.ContainsKey(host))
+                services[host] = new List<Handler>();
+            services[host].Add(handler);
+        }
+
+        /// <summary>
+        /// Notes what a request did (a love, a tag, a status...), and prints it.
+        /// </summary>
+        public void Record(string line)
+        {
+            lock (records)
+                records.Add(line);
+            Console.WriteLine(line);
+        }
+
+        /// <summary>
+        /// What the requests did, in order.
+        /// </summary>
+        public string[] Records
+        {
+            get
+            {
+                lock (records)
+                    return records.ToArray();
+            }
         }
 
         /// <summary>
@@ -171,9 +202,11 @@ namespace WebServices
         private Response Dispatch(Request request)
         {
             Response response = First != null ? First(request) : null;
-            Handler handler;
-            if (response == null && services.TryGetValue(request.Url.Host, out handler))
-                response = handler(request);
+            List<Handler> handlers;
+            if (services.TryGetValue(request.Url.Host, out handlers))
+                foreach (Handler handler in handlers)
+                    if (response == null)
+                        response = handler(request);
             return response ?? Response.Text(404, "text/plain", "Not found: " + request.Url);
         }
 
