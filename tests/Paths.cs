@@ -28,6 +28,28 @@ namespace BackEnd.Tests
         {
             get { return Path.Combine(Path.Combine(Root, "build"), "plugins"); }
         }
+
+        public static string Importers
+        {
+            get { return Path.Combine(Path.Combine(Root, "build"), "importers"); }
+        }
+    }
+
+    /// <summary>
+    /// The MariaDB (MySQL) server of the database tests: BACKEND_DB_SERVER, BACKEND_DB_PORT,
+    /// BACKEND_DB_USER and BACKEND_DB_PASSWORD, by default the one that test.sh sets up.
+    /// </summary>
+    static class Db
+    {
+        static string Setting(string name, string fallback)
+        {
+            return Environment.GetEnvironmentVariable(name) ?? fallback;
+        }
+
+        public static string Server { get { return Setting("BACKEND_DB_SERVER", "127.0.0.1"); } }
+        public static int Port { get { return int.Parse(Setting("BACKEND_DB_PORT", "3306")); } }
+        public static string User { get { return Setting("BACKEND_DB_USER", "backend"); } }
+        public static string Password { get { return Setting("BACKEND_DB_PASSWORD", "backend"); } }
     }
 
     /// <summary>

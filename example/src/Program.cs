@@ -19,6 +19,8 @@ namespace Example
             commands["picture"] = Configure.Picture;
             commands["puid"] = Puid.Run;
             commands["scrobble"] = Scrobble.Run;
+            commands["db"] = Database.Run;
+            commands["import"] = Database.Import;
 
             if (args.Length == 0 || !commands.ContainsKey(args[0]))
             {
