@@ -24,6 +24,25 @@ namespace BackEnd.Tests
         }
     }
 
+    static class Importers
+    {
+        /// <summary>
+        /// A library that reports to the notifications, with the importers of build/importers
+        /// read, and the index of the named one.
+        /// </summary>
+        public static BradevexDBLibrary Read(Notifications notifications, string name, out int index)
+        {
+            BradevexDBLibrary library = new BradevexDBLibrary();
+            library.SetNotificationObject(notifications);
+            library.ReadImporters(Paths.Importers);
+            index = -1;
+            for (int i = 0; i < library.ImportersCount(); i++)
+                if (library.GetImporter(i).ImporterName == name)
+                    index = i;
+            return library;
+        }
+    }
+
     /// <summary>
     /// The database library (010) on MariaDB, and its importer framework, as the client calls them.
     /// </summary>
@@ -131,15 +150,14 @@ namespace BackEnd.Tests
             winamp.Write();
 
             Notifications notifications = new Notifications();
-            BradevexDBLibrary library = new BradevexDBLibrary();
-            library.SetNotificationObject(notifications);
-            library.ReadImporters(Paths.Importers);
-            Assert.Equal(1, library.ImportersCount());
-            IBradevexDBImporter importer = library.GetImporter(0);
-            Assert.Equal("Winamp", importer.ImporterName);
+            int winampIndex;
+            BradevexDBLibrary library = Importers.Read(notifications, "Winamp", out winampIndex);
+            Assert.Equal(new string[] { "Windows Media Player", "Winamp" },
+                Enumerable.Range(0, library.ImportersCount()).Select(i => library.GetImporter(i).ImporterName).OrderByDescending(n => n.Length).ToArray());
+            IBradevexDBImporter importer = library.GetImporter(winampIndex);
             Assert.Equal(Path.Combine(Paths.Importers, "imp_Winamp.dll"), importer.Filename);
 
-            Assert.True(library.ImportUsingImporter(0));
+            Assert.True(library.ImportUsingImporter(winampIndex));
             Assert.Equal(new string[] { "991: 1", "992: 1", "990: " }, notifications.Received.Take(3).ToArray());
             XElement record = XElement.Parse(notifications.Received[3].Substring("993: ".Length));
             Assert.Equal("Low Tide", (string)record.Element("Title"));

@@ -32,10 +32,9 @@ namespace BackEnd.Tests
         static List<string> Import()
         {
             Notifications notifications = new Notifications();
-            BradevexDBLibrary library = new BradevexDBLibrary();
-            library.SetNotificationObject(notifications);
-            library.ReadImporters(Paths.Importers);
-            Assert.True(library.ImportUsingImporter(0));
+            int winamp;
+            BradevexDBLibrary library = Importers.Read(notifications, "Winamp", out winamp);
+            Assert.True(library.ImportUsingImporter(winamp));
             return notifications.Received;
         }
 
@@ -121,12 +120,11 @@ namespace BackEnd.Tests
             };
             timer.Start();
             Notifications notifications = new Notifications();
-            BradevexDBLibrary library = new BradevexDBLibrary();
-            library.SetNotificationObject(notifications);
-            library.ReadImporters(Paths.Importers);
+            int winamp;
+            BradevexDBLibrary library = Importers.Read(notifications, "Winamp", out winamp);
             try
             {
-                Assert.False(library.ImportUsingImporter(0));
+                Assert.False(library.ImportUsingImporter(winamp));
             }
             finally
             {
