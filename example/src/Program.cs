@@ -21,6 +21,7 @@ namespace Example
             commands["scrobble"] = Scrobble.Run;
             commands["db"] = Database.Run;
             commands["import"] = Database.Import;
+            commands["fn2t"] = FilenameToTag.Run;
 
             if (args.Length == 0 || !commands.ContainsKey(args[0]))
             {
