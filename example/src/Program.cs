@@ -22,6 +22,7 @@ namespace Example
             commands["db"] = Database.Run;
             commands["import"] = Database.Import;
             commands["fn2t"] = FilenameToTag.Run;
+            commands["mtp"] = Mtp.Run;
 
             if (args.Length == 0 || !commands.ContainsKey(args[0]))
             {

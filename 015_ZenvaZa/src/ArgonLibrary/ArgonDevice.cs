@@ -581,7 +581,7 @@ namespace ArgonLibrary
             AddToLog("init content");
             // Returns null only when the device field was never set. Callers such as
             // updateProperties handle null separately from an empty table.
-            if (device == null)
+            if (this.device == null)
             {
                 return null;
             }

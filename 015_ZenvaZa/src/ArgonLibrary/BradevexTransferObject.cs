@@ -32,6 +32,37 @@ namespace ArgonLibrary
         
     }
     /// <summary>
+    /// What the client tells TransferToDevice about the file it sends.
+    /// </summary>
+    [ComVisible(true)]
+    [Guid("6B1F3C2E-4D85-4A9B-9E27-3C5D8F1A7B40")]
+    [ClassInterface(ClassInterfaceType.None)]
+    [ProgId("Bradevex.TransferObject")]
+    public class BradevexTransferObject : IBradevexTransferObject
+    {
+        public DataTransferTypes TransferType { get; set; }
+        public AudioFormatTypes AudioFormat { get; set; }
+        public ImageFormatTypes ImageFormat { get; set; }
+        public string Artist { get; set; }
+        public string AlbumArtist { get; set; }
+        public uint Duration { get; set; }
+        public DateTime ReleaseYear { get; set; }
+        public uint SampleRate { get; set; }
+        public int Rating { get; set; }
+        public string Subtitle { get; set; }
+        public string Title { get; set; }
+        public uint Bitrate { get; set; }
+        public int PlayCounter { get; set; }
+        public string Album { get; set; }
+        public string Comment { get; set; }
+        public string Genre { get; set; }
+        public int TrackNumber { get; set; }
+        public uint BitDepth { get; set; }
+        public uint Height { get; set; }
+        public uint Width { get; set; }
+    }
+
+    /// <summary>
     /// The numeric values are part of the COM contract; keep them fixed.
     /// </summary>
     public enum DataTransferTypes
