@@ -14,7 +14,7 @@ namespace BackEnd.Tests
         /// <summary>
         /// A WAV of a tone at the frequency: the seconds, the channels and the bits per sample asked.
         /// </summary>
-        static string Wav(double frequency, int seconds, int channels, int bits)
+        internal static string Wav(double frequency, int seconds, int channels, int bits)
         {
             string file = Path.Combine(Path.GetTempPath(), string.Format("tone-{0}-{1}-{2}-{3}.wav", frequency, seconds, channels, bits));
             int rate = 44100, bytes = bits / 8, dataSize = seconds * rate * channels * bytes;

@@ -23,6 +23,7 @@ namespace Example
             commands["import"] = Database.Import;
             commands["fn2t"] = FilenameToTag.Run;
             commands["mtp"] = Mtp.Run;
+            commands["ipod"] = Ipod.Run;
 
             if (args.Length == 0 || !commands.ContainsKey(args[0]))
             {
