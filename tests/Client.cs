@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Windows.Forms;
 using System.Xml.Linq;
 using RenbeZo;
 
@@ -35,6 +37,25 @@ namespace BackEnd.Tests
             object old = property.GetValue(settings, null);
             property.SetValue(settings, value, null);
             return old;
+        }
+
+        /// <summary>
+        /// A started timer that, on the message loop of the dialog about to open, hands the first
+        /// open form to the action, once. Dispose it after the call that shows the dialog.
+        /// </summary>
+        public static Timer WhenAFormOpens(Action<Form> action)
+        {
+            Timer timer = new Timer();
+            timer.Interval = 200;
+            timer.Tick += delegate
+            {
+                if (Application.OpenForms.Count == 0)
+                    return;
+                timer.Stop();
+                action(Application.OpenForms[0]);
+            };
+            timer.Start();
+            return timer;
         }
 
         /// <summary>

@@ -190,14 +190,8 @@ namespace BackEnd.Tests
         /// </summary>
         static int Configure(BradevexPluginManager manager, int index, string box, string button)
         {
-            Timer timer = new Timer();
-            timer.Interval = 200;
-            timer.Tick += delegate
+            Timer timer = Client.WhenAFormOpens(delegate(Form form)
             {
-                if (Application.OpenForms.Count == 0)
-                    return;
-                timer.Stop();
-                Form form = Application.OpenForms[0];
                 foreach (Control control in form.Controls)
                 {
                     if (control.Text == box)
@@ -208,8 +202,7 @@ namespace BackEnd.Tests
                     if (control.Text == button)
                         ((Button)control).PerformClick();
                 }
-            };
-            timer.Start();
+            });
             try
             {
                 return manager.ConfigurePlugin(index);

@@ -107,18 +107,11 @@ namespace BackEnd.Tests
         {
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), "no-winamp-" + Guid.NewGuid().ToString("N")));
             bool opened = false;
-            Timer timer = new Timer();
-            timer.Interval = 200;
-            timer.Tick += delegate
+            Timer timer = Client.WhenAFormOpens(delegate(Form dialog)
             {
-                if (Application.OpenForms.Count == 0)
-                    return;
-                timer.Stop();
                 opened = true;
-                Form dialog = Application.OpenForms[0];
                 dialog.DialogResult = DialogResult.Cancel;
-            };
-            timer.Start();
+            });
             Notifications notifications = new Notifications();
             int winamp;
             BradevexDBLibrary library = Importers.Read(notifications, "Winamp", out winamp);
