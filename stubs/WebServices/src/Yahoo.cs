@@ -9,7 +9,7 @@ namespace WebServices
 {
     /// <summary>
     /// /ImageSearchService/V1/imageSearch: the ResultSet of the pictures whose text fits the query
-    /// (type all, any or phrase), best first, from "start" (1-based) for "results" items.
+    /// (type any: one of its words; otherwise all of them), best first, from "start" (1-based) for "results" items.
     /// </summary>
     class Yahoo
     {
@@ -67,8 +67,6 @@ namespace WebServices
 
         private static bool Fits(string text, string query, string type)
         {
-            if (type == "phrase")
-                return string.Join(" ", Catalogue.Words(text)).Contains(string.Join(" ", Catalogue.Words(query)));
             if (type == "any")
                 return Catalogue.Matching(text, query) > 0;
             return Catalogue.MatchesAll(text, query);
