@@ -89,7 +89,21 @@ namespace BackEnd.Tests
             device.RefreshDevice("STORAGE");
             Assert.True(device.DeviceFreeSpace > 0);
 
-            device.DisconnectDevice();
+            // A second device joins the first; each is reached by index and by id, and both are closed.
+            string other = folder + "-2";
+            Directory.CreateDirectory(other);
+            File.WriteAllText(Path.Combine(other, "device.xml"), "<device friendlyName=\"Zen Two\" serialNumber=\"ZT0002\" batteryLevel=\"50\" />");
+            zen.AddDeviceByKnownId(other);
+            Assert.Equal(2, zen.DeviceCount());
+            zen.SetActiveDevice(1);
+            Assert.Equal("Zen Two", zen.getActiveDevice().FriendlyName);
+            zen.SetActiveDeviceByID(folder, "STORAGE");
+            Assert.Equal("Zen Test", zen.getActiveDevice().FriendlyName);
+            zen.SetActiveDeviceByID(other, "STORAGE");
+            Assert.Equal(other, zen.getActiveDevice().DeviceID);
+            zen.DisconnectDevices();
+            Assert.ThrowsAny<Exception>(() => device.EnumerateFolder("STORAGE", 1));
+            zen.SetActiveDevice(0);
             Assert.ThrowsAny<Exception>(() => device.EnumerateFolder("STORAGE", 1));
 
             ZenvaZa.ZenvaZa none = new ZenvaZa.ZenvaZa();
@@ -258,8 +272,9 @@ namespace BackEnd.Tests
             device.saveObjectIds(then, history);
             Assert.Empty(device.compareCurrentWithHistory(then, history));
 
+            // Sent without a track number, it is still a track the history compares.
             tags.Title = "Low Tide";
-            tags.TrackNumber = 3;
+            tags.TrackNumber = 0;
             File.WriteAllBytes(Path.Combine(Path.GetTempPath(), "low-tide-2.mp3"), new byte[60]);
             client.TransferToDevice(music, Windows(Path.Combine(Path.GetTempPath(), "low-tide-2.mp3")), tags);
             device.startEnumerate("STORAGE", 0, -1);

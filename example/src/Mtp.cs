@@ -57,9 +57,10 @@ namespace Example
                 case "send":
                     BradevexTransferObject transfer = new BradevexTransferObject();
                     string extension = Path.GetExtension(args[3]).ToLowerInvariant();
-                    transfer.TransferType = extension == ".jpg" || extension == ".png" || extension == ".bmp" ? DataTransferTypes.ttImage : DataTransferTypes.ttAudio;
+                    transfer.ImageFormat = extension == ".jpg" || extension == ".jpeg" ? ImageFormatTypes.iftJPEG : extension == ".png" ? ImageFormatTypes.iftPNG
+                        : extension == ".bmp" ? ImageFormatTypes.iftBMP : ImageFormatTypes.iftUnknown;
+                    transfer.TransferType = transfer.ImageFormat != ImageFormatTypes.iftUnknown ? DataTransferTypes.ttImage : DataTransferTypes.ttAudio;
                     transfer.AudioFormat = extension == ".mp3" ? AudioFormatTypes.aftMP3 : extension == ".wma" ? AudioFormatTypes.aftWMA : AudioFormatTypes.aftUnknown;
-                    transfer.ImageFormat = extension == ".jpg" ? ImageFormatTypes.iftJPEG : extension == ".png" ? ImageFormatTypes.iftPNG : ImageFormatTypes.iftUnknown;
                     transfer.Artist = args[4];
                     transfer.Title = args[5];
                     device.SetNotificationObject(new Progress());

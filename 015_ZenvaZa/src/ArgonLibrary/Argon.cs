@@ -41,19 +41,25 @@ namespace ArgonLibrary
         }
 
         /// <summary>
-        /// The device with this id, connected, in a list; an empty list when it can't be reached.
+        /// The devices added so far.
+        /// </summary>
+        private List<ArgonDevice> devices = new List<ArgonDevice>();
+
+        /// <summary>
+        /// Connects the device with this id and returns every device added so far, the new one
+        /// last; an empty list when it can't be reached.
         /// </summary>
         public List<ArgonDevice> AddDeviceByKnownID(string deviceID)
         {
-            List<ArgonDevice> devices = new List<ArgonDevice>();
             try
             {
                 devices.Add(new ArgonDevice(this, deviceID, null));
             }
             catch (Exception)
             {
+                return new List<ArgonDevice>();
             }
-            return devices;
+            return new List<ArgonDevice>(devices);
         }
 
         /// <summary>

@@ -4,7 +4,8 @@
 //  - It has one storage, "STORAGE", whose capacity, free space and file system are the disk's.
 //  - Its objects are the files and folders below, with ids kept in .portabledevice.xml, the
 //    stand-in's own file, together with every property a transfer, a rename or a new object sets
-//    (a playlist's references too). Content types and formats come from the file's kind.
+//    (a playlist's references too). Content types and formats come from the file's kind; audio
+//    objects report track 0 until one is set.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -341,6 +342,9 @@ namespace PortableDeviceApiLib
                 values.Set(Keys.OBJECT_CONTENT_TYPE, kind[1]);
                 values.Set(Keys.OBJECT_SIZE, folder ? 0UL : (ulong)new FileInfo(full).Length);
                 values.Set(Keys.OBJECT_DATE_MODIFIED, folder ? Directory.GetLastWriteTime(full) : File.GetLastWriteTime(full));
+                // A player's music objects carry a track number: 0 until one is set.
+                if (kind[1] == Keys.CONTENT_TYPE_AUDIO)
+                    values.Set(Keys.MUSIC_TRACK, 0u);
                 foreach (KeyValuePair<_tagpropertykey, object> kept in entry.Kept.Values)
                     values.Set(kept.Key, kept.Value);
             }

@@ -25,7 +25,8 @@ namespace PortableDeviceApiLib
         public static readonly _tagpropertykey OBJECT_ID = Key(Objects, 2), OBJECT_PARENT_ID = Key(Objects, 3), OBJECT_NAME = Key(Objects, 4),
             OBJECT_PERSISTENT_UNIQUE_ID = Key(Objects, 5), OBJECT_FORMAT = Key(Objects, 6), OBJECT_CONTENT_TYPE = Key(Objects, 7),
             OBJECT_SIZE = Key(Objects, 11), OBJECT_ORIGINAL_FILE_NAME = Key(Objects, 12), OBJECT_DATE_MODIFIED = Key(Objects, 19),
-            STORAGE_FILE_SYSTEM_TYPE = Key(Storage, 3), STORAGE_CAPACITY = Key(Storage, 4), STORAGE_FREE_SPACE_IN_BYTES = Key(Storage, 5);
+            STORAGE_FILE_SYSTEM_TYPE = Key(Storage, 3), STORAGE_CAPACITY = Key(Storage, 4), STORAGE_FREE_SPACE_IN_BYTES = Key(Storage, 5),
+            MUSIC_TRACK = Key(Music, 4);
 
         /// <summary>
         /// The device's properties by their attribute in device.xml.
