@@ -115,6 +115,12 @@ namespace BackEnd.Tests
                 .Select(r => r.Key.Substring(r.Key.LastIndexOf('/') + 1)).ToArray());
             Assert.Equal("1001,1004,1005,1006,1008,1002", releases());
 
+            // With no artist, the title alone is searched.
+            KeyValuePair<string, string> lanterns = Client.Items(manager.GetTrackInformationSearch(discogs, "Lanterns", "", "", 0))[0];
+            Assert.Equal("http://www.discogs.com/the-paper-lanterns-lanterns/release/1003", lanterns.Key);
+            Assert.Equal(new string[] { "Lanterns", "The Long Canal" },
+                Tracks(manager.GetTrackInformationResult(discogs, lanterns.Key, lanterns.Value)).Select(t => (string)t.Element("title")).ToArray());
+
             string[] names = { "IncludeVinyl", "IncludeDVD", "IncludeMaxiSingle", "IncludePromo", "IncludeCassette" };
             try
             {

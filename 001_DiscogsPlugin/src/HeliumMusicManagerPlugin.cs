@@ -637,7 +637,8 @@ namespace DiscogsPlugin
                     // so we need to extract the track from that
 
                     string detail = match.mSummary.ToLower();
-                    detail = detail.Replace(artist.ToLower(), string.Empty);
+                    if (artist != string.Empty)
+                        detail = detail.Replace(artist.ToLower(), string.Empty);
                     detail = detail.Replace(trackTitle.ToLower(), string.Empty);
                     if (detail.IndexOf("...") >= 0)
                     {

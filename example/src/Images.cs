@@ -6,7 +6,8 @@ namespace Example
 {
     /// <summary>
     /// images [-n N] FOLDER INDEX ARTIST [ALBUM]: the plugin's image search; the callback prints
-    /// each match and answers true for the first N (all when -n is not given) (J3).
+    /// each match and answers false on the Nth, so the plugin hands on at most N (all when -n is
+    /// not given) (J3).
     /// </summary>
     static class Images
     {
