@@ -186,6 +186,18 @@ namespace BackEnd.Tests
             Assert.Contains("out of range", ipod.LastError);
             Assert.Equal(-1, ipod.SendFileToDevice(0, Path.Combine(folder, "missing.wav"), Tags("a", "b", 1), 0));
             Assert.Equal(2, ipod.NumberOfTracks(0));
+            // A send to a playlist that doesn't exist fails and leaves the iPod as it was.
+            Assert.Equal(-1, ipod.SendFileToDevice(0, wav, Tags("Mara Velde", "Paper Moon", 1), 7));
+            Assert.Equal(2, ipod.NumberOfTracks(0));
+            Assert.Equal(2, Directory.GetFiles(Path.Combine(folder, "iPod_Control/Music"), "*", SearchOption.AllDirectories).Length);
+
+            // A tag that was never set is found as "".
+            BradevexIpodTagHandler noAlbum = new BradevexIpodTagHandler();
+            noAlbum.Artist = "Mara Velde";
+            noAlbum.Title = "Paper Moon";
+            noAlbum.CurrentTrack = 1;
+            Assert.Equal(0, ipod.SendFileToDevice(0, wav, noAlbum, 0));
+            Assert.True(ipod.TrackExists(0, "Paper Moon", "Mara Velde", "", 1, 1000));
         }
 
         [Fact]

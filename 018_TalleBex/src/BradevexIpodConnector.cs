@@ -330,9 +330,11 @@ namespace TalleBex
                             track.SampleRate = file.Properties.AudioSampleRate;
                     }
                 }
+                // The playlist is looked up first, so a send to one that doesn't exist changes nothing.
+                Playlist playlist = addToPlaylistIndex > 0 ? ipod.Playlists[addToPlaylistIndex] : null;
                 ipod.AddTrack(fileName, track);
-                if (addToPlaylistIndex > 0)
-                    ipod.Playlists[addToPlaylistIndex].Tracks.Add(track);
+                if (playlist != null)
+                    playlist.Tracks.Add(track);
                 lastAddedTrackID = ipod.Tracks.IndexOf(track);
                 return 0;
             }, -1);
@@ -360,8 +362,9 @@ namespace TalleBex
 
         public bool TrackExists(int deviceIndex, string title, string artist, string album, int currentTrack, int length)
         {
-            return Call(() => devices[deviceIndex].Tracks.Any(t => string.Equals(t.Title, title, StringComparison.OrdinalIgnoreCase)
-                && string.Equals(t.Artist, artist, StringComparison.OrdinalIgnoreCase) && string.Equals(t.Album, album, StringComparison.OrdinalIgnoreCase)
+            // A tag that was never set counts as "".
+            return Call(() => devices[deviceIndex].Tracks.Any(t => string.Equals(t.Title ?? "", title ?? "", StringComparison.OrdinalIgnoreCase)
+                && string.Equals(t.Artist ?? "", artist ?? "", StringComparison.OrdinalIgnoreCase) && string.Equals(t.Album ?? "", album ?? "", StringComparison.OrdinalIgnoreCase)
                 && t.TrackNumber == currentTrack && t.TrackLength == length), false);
         }
 
