@@ -69,6 +69,9 @@ namespace BackEnd.Tests
         {
             string[] records = Recorded(1, () => new BradevexASLib().UpdateTwitter("maravelde", "harbour", "Listening to Low Tide & more"));
             Assert.Equal(new string[] { "twitter maravelde: Listening to Low Tide & more" }, records);
+            // Each update is answered before the next goes out.
+            records = Recorded(3, () => { for (int i = 1; i <= 3; i++) new BradevexASLib().UpdateTwitter("maravelde", "harbour", "Update " + i); });
+            Assert.Equal(new string[] { "twitter maravelde: Update 1", "twitter maravelde: Update 2", "twitter maravelde: Update 3" }, records);
 
             string ip = new BradevexASLib().getMachineIP();
             Assert.Contains(IPAddress.Parse(ip), Dns.GetHostEntry(Dns.GetHostName()).AddressList);

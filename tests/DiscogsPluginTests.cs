@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Windows.Forms;
 using System.Xml.Linq;
+using System.Xml.Serialization;
 using RenbeZo;
 using Xunit;
 
@@ -51,6 +52,19 @@ namespace BackEnd.Tests
             Assert.Equal(new string[] { "http://api.discogs.com/image/A-2001-2.jpeg", "http://api.discogs.com/image/A-2001-1.jpeg" },
                 artist.Matches.Select(m => m.FullSizeURL).ToArray());
             Assert.Equal("http://www.discogs.com/artist/Mara+Velde", artist.Matches[0].SourceURL);
+
+            // Stopped on the artist's first image: nothing more comes.
+            RecordingCallback stopped = new RecordingCallback();
+            stopped.Accept = 1;
+            manager.MultiDownloadArtist(discogs, 0, "Mara Velde", stopped);
+            Assert.Single(stopped.Matches);
+
+            // No artist is called "Velde" (the answer has no exact results): the images of the
+            // releases found come instead.
+            RecordingCallback releases = new RecordingCallback();
+            manager.MultiDownloadArtist(discogs, 0, "Velde", releases);
+            Assert.Equal(new string[] { "http://api.discogs.com/image/R-1001-1.jpeg", "http://api.discogs.com/image/R-1004-1.jpeg" },
+                releases.Matches.Select(m => m.FullSizeURL).ToArray());
         }
 
         [Fact]
@@ -81,8 +95,8 @@ namespace BackEnd.Tests
             Assert.All(tracks, t => Assert.Equal("Folk", (string)t.Element("genre")));
             Assert.All(tracks, t => Assert.Equal(2007, (int)t.Element("release-year")));
             // Track artists with their joins ("Ivo Salt (2)" is shown without its number), and the
-            // vocalist credited; the producer is not.
-            Assert.Equal(new string[] { "Mara Velde", "Mara Velde & Ivo Salt", "Mara Velde feat. Lotte Krane" },
+            // featured artist and the vocalist credited; the producer is not.
+            Assert.Equal(new string[] { "Mara Velde feat. Ivo Salt", "Mara Velde & Ivo Salt", "Mara Velde feat. Lotte Krane" },
                 tracks.Select(t => (string)t.Element("artist")).ToArray());
         }
 
@@ -91,7 +105,7 @@ namespace BackEnd.Tests
         {
             int discogs;
             BradevexPluginManager manager = Discogs(out discogs);
-
+            // Positions "CD1-01" and "10-03".
             XElement box = XElement.Parse(manager.GetTrackInformationResult(discogs, "http://www.discogs.com/mara-velde-paper-moon-sessions/release/1002", ""));
             List<XElement> tracks = Tracks(box.ToString());
             Assert.Equal(new int[] { 1, 10 }, tracks.Select(t => (int)t.Element("current-cd")).ToArray());
@@ -156,6 +170,10 @@ namespace BackEnd.Tests
             Assert.Equal(Path.Combine(Path.GetTempPath(), "A-2001-1.jpg"), (string)artist.Element("picture"));
             Assert.StartsWith("Mara Velde is a singer", (string)artist.Element("biography"));
             Assert.Equal("http://www.maravelde.example.org", (string)artist.Element("urls").Element("url"));
+            // The client reads the fields after the biography back as well.
+            ArtistResult read = (ArtistResult)new XmlSerializer(typeof(ArtistResult)).Deserialize(new StringReader(manager.GetArtistResult(discogs, item.Key, item.Value)));
+            Assert.StartsWith("Mara Velde is a singer", read.Biography.Text);
+            Assert.Equal(2, read.RelationList.Count);
             Assert.Equal(new string[] { "M. Velde:99", "The Paper Lanterns:7" }, artist.Element("relations").Elements("relation")
                 .Select(r => (string)r.Element("ArtistName") + ":" + (string)r.Element("RelationType")).ToArray());
         }
@@ -173,6 +191,9 @@ namespace BackEnd.Tests
             Assert.Equal(Path.Combine(Path.GetTempPath(), "A-2002-1.jpg"), (string)artist.Element("picture"));
             Assert.Equal(new string[] { "Lanterns Trio:99", "Mara Velde:6", "Pieter Bos:6" }, artist.Element("relations").Elements("relation")
                 .Select(r => (string)r.Element("ArtistName") + ":" + (string)r.Element("RelationType")).ToArray());
+
+            // A name that only begins with "The" is asked for as it is.
+            Assert.Single(Client.Items(manager.GetArtistSearch(discogs, "Theo Brink", 0)));
 
             // No artist is called "Velde": the artists whose names hold it are listed instead.
             KeyValuePair<string, string> other = Assert.Single(Client.Items(manager.GetArtistSearch(discogs, "Velde", 0)));

@@ -37,6 +37,7 @@ namespace BackEnd.Tests
             Assert.Equal("03", result.CurrentTrack);
             Assert.Equal("Low Tide", result.Title);
             Assert.Null(result.Genre);
+            Assert.Equal("Ravel", library.GetResultSet("%Composer% - %Title%", "Ravel - Bolero.mp3").Composer);
 
             Assert.False(library.GetResultSet("%Title% (%Artist%)", file).Match);
             Assert.False(library.GetResultSet("", file).Match);

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Specialized;
 using System.Diagnostics;
 using System.IO;
+using System.Web;
 using ImGenPUID;
 using Xunit;
 
@@ -61,6 +63,14 @@ namespace BackEnd.Tests
             string other = IMGenPUID.getPUID(Wav(523.25, 20, 1, 16));
             Assert.True(Guid.TryParse(other, out puid), other);
             Assert.NotEqual(printed, other);
+
+            // A print's '+' and metadata's '&' reach the service whole.
+            MipRequest request = new MipRequest();
+            request.Fingerprint = "AQ+b/9==";
+            request.Artist = "Simon & Garfunkel";
+            NameValueCollection fields = HttpUtility.ParseQueryString(request.GetRequestString());
+            Assert.Equal("AQ+b/9==", fields["fpt"]);
+            Assert.Equal("Simon & Garfunkel", fields["art"]);
         }
 
         [Fact]

@@ -59,7 +59,13 @@ namespace BackEnd.Tests
             else if (type == String || type == Filename)
             {
                 byte[] text = Encoding.Unicode.GetBytes((string)value);
-                writer.Write((short)(text.Length + 2)); writer.Write((byte)0xFF); writer.Write((byte)0xFE); writer.Write(text);
+                // An empty string is stored as a length of 0 alone.
+                if (text.Length == 0)
+                    writer.Write((short)0);
+                else
+                {
+                    writer.Write((short)(text.Length + 2)); writer.Write((byte)0xFF); writer.Write((byte)0xFE); writer.Write(text);
+                }
             }
             else if (type == Boolean)
                 writer.Write((byte)value);

@@ -35,6 +35,8 @@ namespace BackEnd.Tests
             string data = new YahooDownloader().getData("Lanterns");
             Assert.Contains("<ResultSet totalResultsAvailable=\"2\"", data);
             Assert.Contains("<Summary>The Paper Lanterns - Lanterns</Summary>", data);
+            // A title with an ampersand is asked for whole.
+            Assert.Contains("<ResultSet totalResultsAvailable=\"1\"", new YahooDownloader().getData("Mara Velde & Paper Moon"));
         }
     }
 }

@@ -159,6 +159,7 @@ namespace BackEnd.Tests
         [Fact]
         public void RootFolder_MatchesMusicOrMyMusicInAnyCaseElseMakesMyMusic()
         {
+            Assert.Equal("Music", Active().RootFolder("STORAGE", false).FileName);
             Directory.Move(Path.Combine(folder, "Music"), Path.Combine(folder, "MY MUSIC"));
             Assert.Equal("MY MUSIC", Active().RootFolder("STORAGE", true).FileName);
 

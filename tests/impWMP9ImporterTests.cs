@@ -60,8 +60,8 @@ namespace BackEnd.Tests
                 Media(Music("cover.jpg"), "WM/MediaClassPrimaryID", "{D1607DBC-E323-4BE2-86A1-48A42A28441F}", "Title", "A picture"),
                 Media(Music("low-tide.wma"), "WM/MediaClassPrimaryID", Audio, "Title", "Low Tide"));
 
-            // The position counts every item; the total counts the audio items, the missing one too.
-            Assert.Equal(new string[] { "991: 1", "992: 3", "990: ", "991: 4", "992: 3", "990: " },
+            // The position counts the tracks sent; the total counts the audio items, the missing one too.
+            Assert.Equal(new string[] { "991: 1", "992: 3", "990: ", "991: 2", "992: 3", "990: " },
                 received.Where(r => !r.StartsWith("993")).ToArray());
             XElement first = records[0];
             Assert.Equal(Path.GetTempPath().TrimEnd(Path.DirectorySeparatorChar), (string)first.Element("Path"));

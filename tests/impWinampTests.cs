@@ -46,10 +46,14 @@ namespace BackEnd.Tests
                 "year", 2007, "genre", "Folk", "trackno", 1, "length", 215, "rating", 3, "playcount", 12, "lastplay", 86400,
                 "filesize", 3400, "bitrate", 128, "disc", "1", "albumartist", "Mara Velde", "cloud", (byte)1, "replaygain", 7L);
             winamp.Add("filename", Path.Combine(Path.GetTempPath(), "gone.mp3"), "title", "Gone");
-            winamp.Add("filename", Music("low-tide.mp3"), "title", "Low Tide", "rating", 5);
+            winamp.Add("filename", Music("low-tide.mp3"), "title", "Low Tide", "album", "", "rating", 5);
             winamp.Write();
 
-            List<string> received = Import();
+            List<string> received;
+            // The player keeps its library open while it runs.
+            using (new FileStream(Path.Combine(winamp.Folder, "main.dat"), FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite))
+            using (new FileStream(Path.Combine(winamp.Folder, "main.idx"), FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite))
+                received = Import();
             Assert.Equal(new string[] { "991: 1", "992: 2", "990: ", "991: 2", "992: 2", "990: " },
                 received.Where(r => !r.StartsWith("993")).ToArray());
             List<XElement> records = received.Where(r => r.StartsWith("993: ")).Select(r => XElement.Parse(r.Substring(5))).ToList();

@@ -80,8 +80,7 @@ namespace DiscogsPlugin
             // before the dash ("1") and the track text everything after it ("05").
             if (workingString.Contains('-'))
             {
-                // "12-03" yields disc text "12"; "CD1-01" yields "CD1", which fails to parse and
-                // leaves CD at -1.
+                // "12-03" yields disc text "12"; "CD1-01" yields "CD1", read as disc 1.
                 int indx = workingString.IndexOf('-');
                 // Raising the index to 1 keeps Substring from taking an empty string when the dash
                 // sits at position 0.
@@ -92,7 +91,7 @@ namespace DiscogsPlugin
                 string CDValue = workingString.Substring(0, indx);
                 // A disc or track that does not parse stays -1, so callers must accept -1 as
                 // "unknown".
-                CD = StrToIntDef(CDValue, -1);
+                CD = StrToIntDef(CDValue.ToUpper().Replace("CD", string.Empty), -1);
                 indx = workingString.IndexOf('-') + 1;
                 CDValue = workingString.Substring(indx,workingString.Length - indx);
                 Track = StrToIntDef(CDValue, -1);
@@ -105,7 +104,7 @@ namespace DiscogsPlugin
                     indx = 1;
                 }
                 string CDValue = workingString.Substring(0, indx);
-                CD = StrToIntDef(CDValue, -1);
+                CD = StrToIntDef(CDValue.ToUpper().Replace("CD", string.Empty), -1);
                 indx = workingString.IndexOf('.') + 1;
                 CDValue = workingString.Substring(indx, workingString.Length - indx);
                 Track = StrToIntDef(CDValue, -1);
@@ -279,12 +278,11 @@ namespace DiscogsPlugin
                 res.Album.ReleaseYear = 0;
             }
 
-            // save away the album genre - use the first one listed
+            // save away the album genre - use the first one listed; a release without styles
+            // has no genre
+            this.genre = null;
             if (xdoc.Element("resp").Element("release").Element("styles") != null)
             {
-                // The genre kept is the first style; with an empty styles element genreList[0]
-                // throws, and with no styles element the genre from the previous call on this
-                // instance is kept.
                 var genres = from style in xdoc.Element("resp").Element("release").Element("styles").Elements("style")
                              select new { gstyle = style.Value };
 
@@ -296,7 +294,10 @@ namespace DiscogsPlugin
 
                 // genre is instance state, so it is read by GetTrackInformationResult after this
                 // method runs.
-                this.genre = genreList[0];
+                if (genreList.Count > 0)
+                {
+                    this.genre = genreList[0];
+                }
             }
         }
 
@@ -492,7 +493,7 @@ namespace DiscogsPlugin
 
          /// <summary>
          /// Looks for artist images, trying exact artist matches first and falling back to release
-         /// results only when none produced an outcome.
+         /// results only when there are none.
          /// </summary>
          public void MultiDownloadArtist(int page, string artist, IBradevexPluginCallback callback)
         {
@@ -520,7 +521,7 @@ namespace DiscogsPlugin
 
                 // process exact results first - try to find the artist itself
                 // exactresults/result
-                var exactMatches = from match in xdoc.Element("resp").Element("exactresults").Elements("result")
+                var exactMatches = from match in xdoc.Element("resp").Elements("exactresults").Elements("result")
                                    select new SearchResult()
                               {
                                   Title = match.Element("title").Value,
@@ -529,19 +530,18 @@ namespace DiscogsPlugin
                               };
 
                 bool res = false;
-                // processSearchResult returns true unless the user stopped, so this loop breaks
-                // after the first result in either case except a stop.
+                // processSearchResult returns true unless the user stopped, which ends the loop.
                 foreach (SearchResult sr in exactMatches)
                 {
                     res = processSearchResult(true, sr, imageInfo, callback);
-                    if (res)
+                    if (!res)
                     {
                         break;
                     }
                 }
 
                 // didn't find exact so process regular results -- looking to find the artist's albums and songs                
-                if (!res)
+                if (!exactMatches.Any())
                 {
                     var matches = from match in xdoc.Element("resp").Element("searchresults").Elements("result")
                                   where match.Attribute("type").Value == "release"
@@ -553,7 +553,7 @@ namespace DiscogsPlugin
                                   mtype = match.Attribute("type").Value
                               };
 
-                    // Always true here, as the enclosing block already requires res to be false.
+                    // Always true here, as no exact result was processed.
                     if (!res)
                     {
                         foreach (var match in matches)
@@ -563,8 +563,8 @@ namespace DiscogsPlugin
                             sr.Summary = match.mSummary;
                             sr.URI = match.mURI;
                             sr.RelType = match.mtype;
-                            res = processSearchResult(true, sr, imageInfo, callback);
-                            if (res)
+                            res = processSearchResult(false, sr, imageInfo, callback);
+                            if (!res)
                             {
                                 break;
                             }
@@ -644,7 +644,7 @@ namespace DiscogsPlugin
                     {
                         // The text up to "..." is kept, skipping the first character, so "- cd,
                         // album..." loses its leading separator.
-                        detail = detail.Substring(1, detail.IndexOf("...") - 1);
+                        detail = detail.Substring(1, Math.Max(detail.IndexOf("...") - 1, 0));
                     }
 
                     // remove any leading or trailing spaces
@@ -660,12 +660,10 @@ namespace DiscogsPlugin
 
                     bool addTrack = true;
 
-                    // Each exclusion only tests for the word after position 0, because IndexOf "<=
-                    // 0" keeps a match found at the very start.
                     if (!Properties.Settings.Default.IncludeVinyl)
                     {
                         string searchString = detail.ToLower();
-                        addTrack = (searchString.IndexOf("vinyl") <= 0);
+                        addTrack = (searchString.IndexOf("vinyl") < 0);
                     }
 
                     if (!Properties.Settings.Default.IncludeDVD)
@@ -673,7 +671,7 @@ namespace DiscogsPlugin
                         if (addTrack)
                         {
                             string searchString = detail.ToLower();
-                            addTrack = (searchString.IndexOf("dvd") <= 0);
+                            addTrack = (searchString.IndexOf("dvd") < 0);
                         }
                     }
 
@@ -682,7 +680,7 @@ namespace DiscogsPlugin
                         if (addTrack)
                         {
                             string searchString = detail.ToLower();
-                            addTrack = (searchString.IndexOf("maxi-single") <= 0);
+                            addTrack = (searchString.IndexOf("maxi-single") < 0);
                         }
                     }
 
@@ -693,7 +691,7 @@ namespace DiscogsPlugin
                         if (addTrack)
                         {
                             string searchString = detail.ToLower();
-                            addTrack = (searchString.IndexOf("cassette") <= 0);
+                            addTrack = (searchString.IndexOf("cassette") < 0);
                         }
                     }
 
@@ -702,7 +700,7 @@ namespace DiscogsPlugin
                         if (addTrack)
                         {
                             string searchString = detail.ToLower();
-                            addTrack = (searchString.IndexOf("promo") <= 0);
+                            addTrack = (searchString.IndexOf("promo") < 0);
                         }
                     }
 
@@ -859,10 +857,14 @@ namespace DiscogsPlugin
                                     else if (x.role.ToLower() == "featuring")
                                     {
                                         // remove contributors already in the track artist                                       
-                                        bool a = (track.Artist.ToLower().IndexOf("featuring") != 0 || track.Artist.ToLower().IndexOf("feat") != 0 || track.Artist.ToLower().IndexOf("feat.") != 0 || track.Artist.ToLower().IndexOf("feature") != 0);
+                                        bool a = (track.Artist.ToLower().IndexOf("featuring") >= 0 || track.Artist.ToLower().IndexOf("feat") >= 0 || track.Artist.ToLower().IndexOf("feat.") >= 0 || track.Artist.ToLower().IndexOf("feature") >= 0);
                                         if (a)
                                         {
                                             tempArtist = string.Empty; // add nothing
+                                        }
+                                        else
+                                        {
+                                            tempArtist = "feat.";
                                         }
                                     }
                                     else if (x.role.ToLower() == "vocals")
@@ -922,9 +924,8 @@ namespace DiscogsPlugin
         {
             string searchFor = artist;            
 
-            // "The Beatles" is sent as " Beatles, the" to match the database's naming; any name
-            // starting with "the", such as "Theory", is also rewritten.
-            if (searchFor.ToLower().StartsWith("the"))
+            // "The Beatles" is sent as " Beatles, the" to match the database's naming.
+            if (searchFor.ToLower().StartsWith("the "))
             {
                 // format it
                 string searchFor2 = searchFor.Substring(3, searchFor.Length - 3);
@@ -1123,16 +1124,18 @@ namespace DiscogsPlugin
         /// <returns>0 for OK, 1 otherwise</returns>
         public int ConfigurePlugin()
         {            
-            DiscogsConfigForm form = new DiscogsConfigForm();
-            switch (form.ShowDialog())
+            using (DiscogsConfigForm form = new DiscogsConfigForm())
             {
-                case DialogResult.OK :
-                    form.SaveSettings();
-                    return 0;
+                switch (form.ShowDialog())
+                {
+                    case DialogResult.OK :
+                        form.SaveSettings();
+                        return 0;
 
-                case DialogResult.Cancel :
-                default:
-                    return 1;
+                    case DialogResult.Cancel :
+                    default:
+                        return 1;
+                }
             }
         }
         #endregion

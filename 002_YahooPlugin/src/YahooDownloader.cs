@@ -10,7 +10,7 @@ namespace YahooPlugin
         {
             //Yahoo image search service URL
             string yahooUrl = string.Format("http://search.yahooapis.com/ImageSearchService/V1/imageSearch?appid=YOUR_APP_ID&query={0}",
-                    title);
+                    System.Web.HttpUtility.UrlEncode(title));
             //Get result of web page
             string content = RenbeZo.WebUtils.GetHtml(yahooUrl);
             

@@ -194,18 +194,16 @@ namespace MusicBrainzPlugin
                         var tracks = from track in doc.Element(ns + "metadata").Element(ns + "track-list").Elements(ns + "track")
                                      select new
                                      {
-                                         // Every element read with .Value here must exist in each
-                                         // track, or the query throws NullReferenceException when
-                                         // enumerated; only duration and sort-name fall back to ""
-                                         // through the string casts.
-                                         id = track.Attribute("id").Value,
-                                         title = track.Element(ns + "title").Value,
+                                         // A value the track lacks, the artist or release
+                                         // included, falls back to "" through the string casts.
+                                         id = (string)track.Attribute("id") ?? "",
+                                         title = (string)track.Element(ns + "title") ?? "",
                                          duration = (string)track.Element(ns + "duration") ?? "",
-                                         artistId = track.Element(ns + "artist").Attribute("id").Value,
-                                         artist = track.Element(ns + "artist").Element(ns + "name").Value,
-                                         artistSort = (string)track.Element(ns + "artist").Element(ns + "sort-name") ?? "",
-                                         releaseId = track.Element(ns + "release-list").Element(ns + "release").Attribute("id").Value,
-                                         release = track.Element(ns + "release-list").Element(ns + "release").Element(ns + "title").Value
+                                         artistId = (string)track.Elements(ns + "artist").Attributes("id").FirstOrDefault() ?? "",
+                                         artist = (string)track.Elements(ns + "artist").Elements(ns + "name").FirstOrDefault() ?? "",
+                                         artistSort = (string)track.Elements(ns + "artist").Elements(ns + "sort-name").FirstOrDefault() ?? "",
+                                         releaseId = (string)track.Elements(ns + "release-list").Elements(ns + "release").Attributes("id").FirstOrDefault() ?? "",
+                                         release = (string)track.Elements(ns + "release-list").Elements(ns + "release").Elements(ns + "title").FirstOrDefault() ?? ""
                                      };
 
                         MBTrack pluginTrack = new MBTrack();

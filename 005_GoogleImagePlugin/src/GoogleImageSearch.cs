@@ -184,7 +184,7 @@ namespace GoogleImagePlugin
             foreach (JToken v in googleSearch["responseData"]["results"].Children())
             {
                 GoogleImage img = CreateResult(v);
-                // Rank counts from startPosition + 1; with start 9 the first hit is ranked 10.
+                // Rank counts from startPosition + 1; with start 8 the first hit is ranked 9.
                 img.Rank = searchPosition + (rank++);
                 resultList.Add(img);
             }

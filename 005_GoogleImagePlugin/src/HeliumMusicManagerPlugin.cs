@@ -31,8 +31,8 @@ namespace GoogleImagePlugin
 
 			search.AllWords.Add(searchexpr);
 
-			// Page n asks for offset n * 9, so page 0 starts at 0 and page 1 at 9.
-			search.grabData(page * 9);
+			// A page holds 8 results, so page n asks for offset n * 8: page 0 starts at 0 and page 1 at 8.
+			search.grabData(page * 8);
 			// One info object is reused for every match, so the callback must copy what it needs
 			// before it returns.
 			BradevexImageMatchInfo imageInfo = new BradevexImageMatchInfo();

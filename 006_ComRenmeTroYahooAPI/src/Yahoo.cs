@@ -92,8 +92,12 @@ namespace Com.RenmeTro.YahooAPI
 		private static Image GetImage( string url ) {
 			try {
 				WebRequest request = WebRequest.Create( url );
+				// The image is read from a copy of the response, which stays open as long as the
+				// image needs it.
+				MemoryStream data = new MemoryStream();
 				using( WebResponse response = request.GetResponse() )
-					return Image.FromStream( response.GetResponseStream() );
+					response.GetResponseStream().CopyTo( data );
+				return Image.FromStream( data );
 			}
 			catch( WebException e ) {
 				throw new WebException( string.Format( "Failed to download the image at '{0}'", url ), e );

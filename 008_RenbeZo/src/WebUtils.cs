@@ -55,12 +55,14 @@ namespace RenbeZo
             {
                 WebRequest req = WebRequest.Create(url);
                 Image img;
+                // The image is decoded from a copy of the response, which stays open as long as
+                // the image needs it.
+                MemoryStream data = new MemoryStream();
                 using (WebResponse resp = req.GetResponse())
                 {
-                    // The image is decoded from the response stream before that stream is
-                    // disposed.
-                    img = System.Drawing.Image.FromStream(resp.GetResponseStream());
+                    resp.GetResponseStream().CopyTo(data);
                 }
+                img = System.Drawing.Image.FromStream(data);
                 try
                 {
                     //set resultingFilename to be equal to the format of the image in Internet
@@ -78,6 +80,10 @@ namespace RenbeZo
                 {
                     //some unknown image format, return an exception
                     throw;
+                }
+                finally
+                {
+                    img.Dispose();
                 }
                 return true;
             }
@@ -103,17 +109,20 @@ namespace RenbeZo
             try
             {
                 WebRequest req = WebRequest.Create(url);
-                Image img;
+                MemoryStream data = new MemoryStream();
                 using (WebResponse resp = req.GetResponse())
                 {
-                    img = System.Drawing.Image.FromStream(resp.GetResponseStream());
+                    resp.GetResponseStream().CopyTo(data);
                 }
-                // The size is read before saving, so it describes the downloaded image even if the
-                // save fails.
-                Width = img.Width;
-                Height = img.Height;
-                // The image is saved under the given name as is, with no extension adjustment.
-                img.Save(resultingFilename);
+                using (Image img = System.Drawing.Image.FromStream(data))
+                {
+                    // The size is read before saving, so it describes the downloaded image even if
+                    // the save fails.
+                    Width = img.Width;
+                    Height = img.Height;
+                    // The image is saved under the given name as is, with no extension adjustment.
+                    img.Save(resultingFilename);
+                }
                 return true;
             }
             catch (WebException)
@@ -142,10 +151,12 @@ namespace RenbeZo
             {
                 WebRequest req = WebRequest.Create(url);
                 Image img;
+                MemoryStream data = new MemoryStream();
                 using (WebResponse resp = req.GetResponse())
                 {
-                    img = System.Drawing.Image.FromStream(resp.GetResponseStream());
+                    resp.GetResponseStream().CopyTo(data);
                 }
+                img = System.Drawing.Image.FromStream(data);
                 // The caller owns the returned Image and must dispose it.
                 return img;
             }

@@ -638,8 +638,8 @@ namespace RenbeZo
 
         public void ReadXml(XmlReader reader)
         {
-            // ReadString returns the element's text content, CDATA included.
-            this.text = reader.ReadString();
+            // The element's text content, CDATA included; the reader moves past its end tag.
+            this.text = reader.ReadElementString();
         }
 
         public void WriteXml(XmlWriter writer)

@@ -4,6 +4,7 @@ using System.Net;
 using System.Text;
 using System.Xml;
 using System.Runtime.InteropServices;
+using System.Web;
 
 namespace ImGenPUID
 {
@@ -205,7 +206,11 @@ namespace ImGenPUID
 			IntPtr ptr2 = Marshal.AllocHGlobal(4);
 			IntPtr ptr3 = Marshal.AllocHGlobal(4);
 			OfaGetVersion(ptr, ptr2, ptr3);
-			return (Marshal.ReadInt32(ptr) + "." + Marshal.ReadInt32(ptr2) + "." + Marshal.ReadInt32(ptr3));
+			string version = Marshal.ReadInt32(ptr) + "." + Marshal.ReadInt32(ptr2) + "." + Marshal.ReadInt32(ptr3);
+			Marshal.FreeHGlobal(ptr);
+			Marshal.FreeHGlobal(ptr2);
+			Marshal.FreeHGlobal(ptr3);
+			return version;
 		}
 
 		/// <summary>
@@ -221,8 +226,7 @@ namespace ImGenPUID
             request.Method = "POST";
             request.ContentType = "application/x-www-form-urlencoded";
             request.UserAgent = "";
-            // The body is ASCII-encoded, so non-ASCII metadata characters do not pass through
-            // unchanged.
+            // The body is ASCII: its values are URL-encoded.
             ASCIIEncoding encoding = new ASCIIEncoding();
             byte[] bytes = encoding.GetBytes(req.GetRequestString());
             request.ContentLength = bytes.Length;
@@ -239,6 +243,7 @@ namespace ImGenPUID
             string str = new StreamReader(responseStream).ReadToEnd();
             if (str == "")
             {
+                response.Close();
                 throw new Exception("Empty result");
             }
             XmlDocument document = new XmlDocument();
@@ -478,25 +483,25 @@ namespace ImGenPUID
 		// Methods
 		public string GetRequestString()
 		{
-			// Values are inserted without URL encoding, so metadata containing '&' or '=' would
-			// split fields. The enc field is always sent empty and the Encoding property is not
-			// used.
+			// Values are URL-encoded, so a fingerprint's '+' or metadata's '&' and '=' reach the
+			// service as they are. The enc field is always sent empty and the Encoding property is
+			// not used.
 			string str = "cid={0}&cvr={1}&fpt={2}&rmd={3}&brt={4}&fmt={5}&dur={6}&art={7}&ttl={8}&alb={9}&tnm={10}&gnr={11}&yrr={12}&enc=&\r\n";
 			object[] args = new object[13];
-			args[0] = this.clientId;
-			args[1] = this.clientVersion;
-			args[2] = this.fingerprint;
+			args[0] = HttpUtility.UrlEncode(this.clientId);
+			args[1] = HttpUtility.UrlEncode(this.clientVersion);
+			args[2] = HttpUtility.UrlEncode(this.fingerprint);
 			// The service expects 1/0 rather than True/False.
 			args[3] = this.returnMetaData ? "1" : "0";
 			args[4] = this.bitRate;
-			args[5] = this.format;
+			args[5] = HttpUtility.UrlEncode(this.format);
 			args[6] = this.duration;
-			args[7] = this.artist;
-			args[8] = this.title;
-			args[9] = this.album;
+			args[7] = HttpUtility.UrlEncode(this.artist);
+			args[8] = HttpUtility.UrlEncode(this.title);
+			args[9] = HttpUtility.UrlEncode(this.album);
 			args[10] = this.track;
-			args[11] = this.genre;
-			args[12] = this.year;
+			args[11] = HttpUtility.UrlEncode(this.genre);
+			args[12] = HttpUtility.UrlEncode(this.year);
 			return string.Format(str, args);
 		}
 	}

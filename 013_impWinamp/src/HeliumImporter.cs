@@ -136,9 +136,8 @@ namespace imp_Winamp
             NDEConstants.NDEFieldType fieldType;
             // One header is reused for every field. readHeader overwrites all of its members.
             NDEHeader hdr = new NDEHeader();
-            // File.Open with only a mode requests read-write access with no sharing, so this fails
-            // if another process holds main.dat open.
-            using (BinaryReader br = new BinaryReader(File.Open(filePath + "main.dat", FileMode.Open)))
+            // Read only, sharing the file with the player, which may hold main.dat open.
+            using (BinaryReader br = new BinaryReader(File.Open(filePath + "main.dat", FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
             {
                  // Counts every index entry, including entries that are dropped.
                  int i = 0;

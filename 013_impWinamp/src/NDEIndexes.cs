@@ -12,7 +12,7 @@ namespace imp_Winamp
         {
             int count = 0;
             
-            using (BinaryReader br = new BinaryReader(File.Open(filename, FileMode.Open)))
+            using (BinaryReader br = new BinaryReader(File.Open(filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
             {
                 char []sig_index = br.ReadChars(NDEIndexes.SIGN_INDEX.Length);
                 string readString = new string(sig_index);

@@ -1,3 +1,4 @@
+using System;
 using System.Text;
 using System.IO;
 
@@ -26,14 +27,15 @@ namespace imp_Winamp
 
         /// <summary>
         /// An Int16 length comes first, then two bytes that are skipped and counted in that length.
-        /// For example, a length of 12 leaves 10 bytes, which is five UTF-16 characters.
+        /// For example, a length of 12 leaves 10 bytes, which is five UTF-16 characters; a length of
+        /// 0 is an empty string.
         /// </summary>
         public NDEString(BinaryReader b)
         {
             size = b.ReadInt16();
             byte[] bytes = new byte[size];
             b.BaseStream.Position = b.BaseStream.Position + 2;
-            size = (short)(size - 2);
+            size = (short)Math.Max(size - 2, 0);
             bytes = b.ReadBytes(size);
             string s = GetString(bytes, 0, size, true);
             data = s;

@@ -192,6 +192,7 @@ namespace imp_WMP9Importer
             WMPLib.IWMPPlaylist playlist = wplayer.mediaCollection.getAll();
             int i;
             int numValid = 0;
+            int position = 0;
             // This first pass counts the audio items so the total can be reported with every track
             // before any track data is sent.
             for (i = 0; i < playlist.count; i++)
@@ -315,15 +316,15 @@ namespace imp_WMP9Importer
                     if (File.Exists(media.sourceURL))
                     {
                         // These four notifications go out in this order for each track, with the
-                        // track XML last. The position sent is i + 1, which counts every item in
-                        // the collection, including non-audio items and files that were skipped.
-                        notificationObject.ImportNotification(991, (i + 1).ToString());
+                        // track XML last. The position sent counts the tracks sent so far.
+                        notificationObject.ImportNotification(991, (++position).ToString());
                         notificationObject.ImportNotification(992, numValid.ToString());
                         notificationObject.ImportNotification(990, string.Empty);
                         notificationObject.ImportNotification(993, dTrack.toXML());
                     }
                 }
             }
+            wplayer.close();
             return true;
         }
         #endregion

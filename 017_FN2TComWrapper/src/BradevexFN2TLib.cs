@@ -56,8 +56,6 @@ namespace FN2TComWrapper {
             ResultSet resultSet = new ResultSet();
             resultSet = filenameToTag.GetResultSet(template, filename);
 
-            // Composer is not copied here, so it stays null on the returned object even when the
-            // engine fills it in.
             ret.Album = resultSet.Album;
             ret.AlbumArtist = resultSet.AlbumArtist;
             ret.AlbumSubtitle = resultSet.AlbumSubtitle;
@@ -66,6 +64,7 @@ namespace FN2TComWrapper {
             ret.BPM = resultSet.BPM;
             ret.CatalogNumber = resultSet.CatalogNumber;
             ret.Comment = resultSet.Comment;
+            ret.Composer = resultSet.Composer;
             ret.Conductor = resultSet.Conductor;
             ret.Copyright = resultSet.Copyright;
             ret.CurrentCD = resultSet.CurrentCD;

@@ -34,27 +34,32 @@ namespace TalleBex
             _filename = filename;
             FileStream stream = new FileStream(filename, FileMode.Open, FileAccess.Read);
             BinaryReader reader=new BinaryReader(stream);
-
-            char[] header=new char[4];
-            // Reads a 4-character header and two 32-bit ints that are skipped unchecked; the track
-            // count is the fourth 32-bit field.
-            reader.Read(header,0,4);
-            reader.ReadInt32();
-            reader.ReadInt32();
-
-            int numberOfTracks = reader.ReadInt32();
-            
-            // One more 32-bit field sits between the count and the IDs and is skipped.
-            reader.ReadInt32();
-            for (int i = 0; i < numberOfTracks; i++)
+            try
             {
-                int trackID = reader.ReadInt32();
-                trackIDs.Add(trackID);
+                char[] header=new char[4];
+                // Reads a 4-character header and two 32-bit ints that are skipped unchecked; the
+                // track count is the fourth 32-bit field.
+                reader.Read(header,0,4);
+                reader.ReadInt32();
+                reader.ReadInt32();
+
+                int numberOfTracks = reader.ReadInt32();
+                
+                // One more 32-bit field sits between the count and the IDs and is skipped.
+                reader.ReadInt32();
+                for (int i = 0; i < numberOfTracks; i++)
+                {
+                    int trackID = reader.ReadInt32();
+                    trackIDs.Add(trackID);
+                }
             }
-            reader.Close();
-            stream.Close();
+            finally
+            {
+                reader.Close();
+                stream.Close();
+            }
             // If the file is shorter than the count says, ReadInt32 throws before this line, so
-            // Exists stays false and the stream is left open.
+            // Exists stays false; the stream is closed all the same.
             exists = true;
         }
 

@@ -82,7 +82,7 @@ namespace IMDBComLibrary
             {
                 // Only files matching imp_*.dll in the top directory are probed; subfolders are
                 // not searched.
-                string[] pluginFiles = Directory.GetFiles(path, "imp_*.dll");
+                string[] pluginFiles = Directory.GetFiles(Path.GetFullPath(path), "imp_*.dll");
                 IHMMImportInterface instance;
                 HMMImporter importer;
 

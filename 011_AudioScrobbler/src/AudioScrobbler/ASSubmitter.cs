@@ -204,6 +204,8 @@ namespace AudioScrobbler
                 }
                 catch
                 {
+                    resp = Response.Failed;
+                    successivefails++;
                     continue;
                 }
 
@@ -265,15 +267,17 @@ namespace AudioScrobbler
 
                     xmlRequest.ContentLength = pageBytes.Length;
 
-                    Stream streamOut = xmlRequest.GetRequestStream();
-                    streamOut.Write(pageBytes, 0, pageBytes.Length);
-                    streamOut.Close();
-                    xmlResponse = (HttpWebResponse)xmlRequest.GetResponse();
-
-                    StreamReader responseStreamReader = new StreamReader(xmlResponse.GetResponseStream(), Encoding.UTF8);
-                    string xmlResponseStr = responseStreamReader.ReadToEnd();
-                    xmlResponse.Close();
-                    responseStreamReader.Close();
+                    using (Stream streamOut = xmlRequest.GetRequestStream())
+                    {
+                        streamOut.Write(pageBytes, 0, pageBytes.Length);
+                    }
+                    string xmlResponseStr;
+                    using (xmlResponse = (HttpWebResponse)xmlRequest.GetResponse())
+                    {
+                        StreamReader responseStreamReader = new StreamReader(xmlResponse.GetResponseStream(), Encoding.UTF8);
+                        xmlResponseStr = responseStreamReader.ReadToEnd();
+                        responseStreamReader.Close();
+                    }
                     retDocument.LoadXml(xmlResponseStr);
                 }
                 catch (XmlException )
@@ -376,6 +380,7 @@ namespace AudioScrobbler
 		{
 			this.userName = userName;
 			this.password = pwdMd5;
+            this.initialized = false;
             HandshakeResponse res = this.handshake();
 		    return res;
 		}

@@ -48,7 +48,7 @@ namespace RenbeZo
         //This function should be called  when a track is loved.
         public void LoveTrack(string artist, string title)
         {
-            if (userName != string.Empty)
+            if (!string.IsNullOrEmpty(userName))
             {
                 ASSubmitter submitter = new ASSubmitter();
                 submitter.SetUser(userName, Web.MD5Hash(password));
@@ -59,7 +59,7 @@ namespace RenbeZo
         }
         public void BanTrack(string artist, string title)
         {
-            if (userName != string.Empty)
+            if (!string.IsNullOrEmpty(userName))
             {
                 ASSubmitter submitter = new ASSubmitter();
                 submitter.SetUser(userName, Web.MD5Hash(password));
@@ -71,7 +71,7 @@ namespace RenbeZo
 
         public void TagTrack(string artist, string title, string tag)
         {
-            if (userName != string.Empty)
+            if (!string.IsNullOrEmpty(userName))
             {
                 ASSubmitter submitter = new ASSubmitter();
                 submitter.SetUser(userName, Web.MD5Hash(password));
@@ -82,7 +82,7 @@ namespace RenbeZo
 
         public void TagArtist(string artist, string title, string tag)
         {
-            if (userName != string.Empty)
+            if (!string.IsNullOrEmpty(userName))
             {
                 ASSubmitter submitter = new ASSubmitter();
                 submitter.SetUser(userName, Web.MD5Hash(password));
@@ -100,7 +100,7 @@ namespace RenbeZo
 
          public void AddToLastFMPlaylist(string artist, string title)
          {
-             if (userName != string.Empty)
+             if (!string.IsNullOrEmpty(userName))
              {
                  ASSubmitter submitter = new ASSubmitter();
                  submitter.SetUser(userName, Web.MD5Hash(password));
@@ -148,13 +148,17 @@ namespace RenbeZo
                 request.ContentLength = data.Length;
 
                 // Get the request stream
-                Stream stream = request.GetRequestStream();
+                using (Stream stream = request.GetRequestStream())
+                {
+                    // Post data to twitter
+                    stream.Write(data, 0, data.Length);
 
-                // Post data to twitter
-                stream.Write(data, 0, data.Length);
+                    // Close the request stream
+                    stream.Close();
+                }
 
-                // Close the request stream
-                stream.Close();
+                // Read the answer, so that the update completes and its connection is released
+                request.GetResponse().Close();
 
             }
             catch (Exception)

@@ -297,6 +297,7 @@ namespace ArgonLibrary
                 IntPtr pptr = Marshal.AllocHGlobal(Marshal.SizeOf(propVar));
                 Marshal.StructureToPtr(propVar, pptr, false);
                 ArgonConstants.PropVariant pVariant = (ArgonConstants.PropVariant)Marshal.PtrToStructure(pptr, typeof(ArgonConstants.PropVariant));
+                Marshal.FreeHGlobal(pptr);
                 if (pVariant.variantType == ArgonConstants.VT_LPWSTR)
                 {
                     storageNames[n] = Marshal.PtrToStringUni(pVariant.pointerValue);
@@ -316,10 +317,8 @@ namespace ArgonLibrary
             {
                 _tagpropertykey _pkey = new _tagpropertykey();
                 keys.GetAt(n, ref _pkey);
-                // Only the fmtid is compared, not the pid, so any media property in that set turns
-                // on play-count support.
                 if (_pkey.fmtid.Equals(PortableDevicePKeys.
-                  WPD_MEDIA_USE_COUNT.fmtid))
+                  WPD_MEDIA_USE_COUNT.fmtid) && _pkey.pid == PortableDevicePKeys.WPD_MEDIA_USE_COUNT.pid)
                 {
                     supportsPlaycounter = true;
                 }
@@ -351,6 +350,7 @@ namespace ArgonLibrary
                 IntPtr pptr = Marshal.AllocHGlobal(Marshal.SizeOf(propVar));
                 Marshal.StructureToPtr(propVar, pptr, false);
                 ArgonConstants.PropVariant pVariant = (ArgonConstants.PropVariant)Marshal.PtrToStructure(pptr, typeof(ArgonConstants.PropVariant));
+                Marshal.FreeHGlobal(pptr);
                 // Entries that are not VT_CLSID stay null in the array, and unrecognised GUIDs are
                 // stored as "Unknown: " followed by the GUID text.
                 if (pVariant.variantType == ArgonConstants.VT_CLSID)
@@ -422,6 +422,7 @@ namespace ArgonLibrary
                 IntPtr pptr = Marshal.AllocHGlobal(Marshal.SizeOf(propVar));
                 Marshal.StructureToPtr(propVar, pptr, false);
                 ArgonConstants.PropVariant pVariant = (ArgonConstants.PropVariant)Marshal.PtrToStructure(pptr, typeof(ArgonConstants.PropVariant));
+                Marshal.FreeHGlobal(pptr);
                 if (pVariant.variantType == ArgonConstants.VT_CLSID)
                 {
                     Guid g = (Guid)Marshal.PtrToStructure(pVariant.pointerValue, typeof(Guid));
@@ -568,6 +569,7 @@ namespace ArgonLibrary
                 IntPtr pptr = Marshal.AllocHGlobal(Marshal.SizeOf(propVar));
                 Marshal.StructureToPtr(propVar, pptr, false);
                 ArgonConstants.PropVariant outVariant = (ArgonConstants.PropVariant)Marshal.PtrToStructure(pptr, typeof(ArgonConstants.PropVariant));
+                Marshal.FreeHGlobal(pptr);
                 if (outVariant.variantType == ArgonConstants.VT_BOOL)
                 {
                     AddToLog(outVariant.boolValue.ToString());
@@ -612,6 +614,7 @@ namespace ArgonLibrary
                 IntPtr pptr = Marshal.AllocHGlobal(Marshal.SizeOf(pv));
                 Marshal.StructureToPtr(pv, pptr, false);
                 ArgonConstants.PropVariant outvalStrings = (ArgonConstants.PropVariant)Marshal.PtrToStructure(pptr, typeof(ArgonConstants.PropVariant));
+                Marshal.FreeHGlobal(pptr);
 
                 if (outvalStrings.variantType == ArgonConstants.VT_LPWSTR)
                 {
@@ -714,6 +717,7 @@ namespace ArgonLibrary
                 IntPtr pptr = Marshal.AllocHGlobal(Marshal.SizeOf(pv));
                 Marshal.StructureToPtr(pv, pptr, false);
                 ArgonConstants.PropVariant outvalStrings = (ArgonConstants.PropVariant)Marshal.PtrToStructure(pptr, typeof(ArgonConstants.PropVariant));
+                Marshal.FreeHGlobal(pptr);
                 if (outvalStrings.variantType == ArgonConstants.VT_LPWSTR)
                 {
                     string outString = String.Format("{0}\tString\t{1}\t{2}\t{3}", 
@@ -1122,6 +1126,7 @@ namespace ArgonLibrary
                 // Builds the VT_DATE variant in the local layout and copies it into the interop
                 // type, because there is no typed setter for dates.
                 tag_inner_PROPVARIANT pVar = (tag_inner_PROPVARIANT)Marshal.PtrToStructure(pptr, typeof(tag_inner_PROPVARIANT));
+                Marshal.FreeHGlobal(pptr);
                 pValues.SetValue(ref PortableDevicePKeys.WPD_MEDIA_RELEASE_DATE, ref pVar);
             }
             // Rating, play count and track number are written only when they are positive, so zero
@@ -1248,23 +1253,29 @@ namespace ArgonLibrary
             // must be set before the buffer is allocated, and every Read uses it as the upper
             // bound.
             byte[] transferBuffer = new byte[optimalTransferSize];
-            do
+            try
             {
-                if (internalNotificationObject != null)
+                do
                 {
-                    // Progress is reported before each chunk is read, so the last notification
-                    // shows the bytes sent before the final chunk, not the full length.
-                    internalNotificationObject.NotifyClient(bytesWritten, (int)fstream.Length);
-                }
-                bytesRead = fstream.Read(transferBuffer, 0, (int)optimalTransferSize);
-                bytesWritten += bytesRead;
-                // The second argument is the count of bytes to write, so only the filled part of
-                // the buffer is sent on a short final read.
-                dataStream.Write(transferBuffer, bytesRead, win32BytesWritten);
-            } while (bytesRead >= optimalTransferSize);
-            dataStream.Commit(0);
-            // Close the streams
-            fstream.Close();
+                    if (internalNotificationObject != null)
+                    {
+                        // Progress is reported before each chunk is read, so the last notification
+                        // shows the bytes sent before the final chunk, not the full length.
+                        internalNotificationObject.NotifyClient(bytesWritten, (int)fstream.Length);
+                    }
+                    bytesRead = fstream.Read(transferBuffer, 0, (int)optimalTransferSize);
+                    bytesWritten += bytesRead;
+                    // The second argument is the count of bytes to write, so only the filled part
+                    // of the buffer is sent on a short final read.
+                    dataStream.Write(transferBuffer, bytesRead, win32BytesWritten);
+                } while (bytesRead >= optimalTransferSize);
+                dataStream.Commit(0);
+            }
+            finally
+            {
+                // Close the streams
+                fstream.Close();
+            }
         }
 
 
@@ -1286,12 +1297,18 @@ namespace ArgonLibrary
                 (System.Runtime.InteropServices.ComTypes.IStream)iResourceStream;
             Int32 objectDataLength = theObject.getSize();
             byte[] objectData = new byte[objectDataLength];
-            // Reads exactly getSize() bytes in one call, so the local copy is only as large as the
-            // size recorded on the object. The number of bytes actually read is not checked.
-            sourceStream.Read(objectData, objectDataLength, IntPtr.Zero);
             // destinationFolder is joined directly, so it must end with a path separator.
             FileStream aFile = File.Create(destinationFolder + Path.GetFileName(theObject.getFilename()));
-            aFile.Write(objectData, 0, objectData.Length);
+            // A read may hand over fewer bytes than asked, so reads go on until one hands over none.
+            IntPtr pcbRead = Marshal.AllocHGlobal(sizeof(int));
+            int bytesRead;
+            do
+            {
+                sourceStream.Read(objectData, objectDataLength, pcbRead);
+                bytesRead = Marshal.ReadInt32(pcbRead);
+                aFile.Write(objectData, 0, bytesRead);
+            } while (bytesRead > 0);
+            Marshal.FreeHGlobal(pcbRead);
             aFile.Close();
             sourceStream.Commit(0);
 

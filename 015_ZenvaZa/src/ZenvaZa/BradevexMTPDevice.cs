@@ -58,7 +58,7 @@ namespace ZenvaZa
         /// Looks only one level below the storage root, with FetchAllObjects switched off, and
         /// leaves that setting off afterwards.
         /// </summary>
-        private void EnsureRootFolder(string storage)
+        private void EnsureRootFolder(string storage, bool create)
         {
             argonDevice.FetchAllObjects = false;
             argonDevice.startEnumerate(storage, 0, 1);
@@ -92,8 +92,8 @@ namespace ZenvaZa
                 }
 
             }
-            // Nothing matched, so a new folder is created directly under the storage.
-            if (rootFolder.FileName == null)
+            // Nothing matched, so a new folder is created directly under the storage when asked.
+            if (rootFolder.FileName == null && create)
             {
                 // create My Music folder
                 rootFolder.FileName = "My Music";
@@ -400,14 +400,14 @@ namespace ZenvaZa
         }
 
         /// <summary>
-        /// Folder lookup and creation happen only once per device; later calls return the cached
-        /// object even if the folder was deleted on the device.
+        /// The folder is looked up until it is found, and made only with forceCreate; later calls
+        /// return the cached object even if the folder was deleted on the device.
         /// </summary>
         public BradevexMTPObject RootFolder(string storage, bool forceCreate)
         {
             if (rootFolder.FileName == null)
             {
-                if (forceCreate) EnsureRootFolder(storage);
+                EnsureRootFolder(storage, forceCreate);
             }
             return rootFolder;
         }

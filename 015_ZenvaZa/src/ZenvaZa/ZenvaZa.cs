@@ -44,6 +44,7 @@ namespace ZenvaZa
             {
                 deviceArray[i].disconnectDevice();
             }
+            anyDevices = false;
 
         }
         public void AddDeviceByKnownId(string deviceID)

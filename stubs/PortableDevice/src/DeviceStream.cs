@@ -7,7 +7,8 @@ using ComTypes = System.Runtime.InteropServices.ComTypes;
 namespace PortableDeviceApiLib
 {
     /// <summary>
-    /// Reads an object's data, or takes a new object's data and hands it on at Commit.
+    /// Reads an object's data, or takes a new object's data and hands it on at Commit. Like a
+    /// device's, a read hands over at most one transfer buffer (4096 bytes).
     /// </summary>
     class DeviceStream : IStream, ComTypes.IStream
     {
@@ -22,9 +23,7 @@ namespace PortableDeviceApiLib
 
         public void Read(byte[] pv, int cb, IntPtr pcbRead)
         {
-            int read = 0, n;
-            while (read < cb && (n = data.Read(pv, read, cb - read)) > 0)
-                read += n;
+            int read = data.Read(pv, 0, Math.Min(cb, 4096));
             if (pcbRead != IntPtr.Zero)
                 Marshal.WriteInt32(pcbRead, read);
         }

@@ -40,6 +40,7 @@ namespace WMPLib
     public interface IWMPPlayer4
     {
         IWMPMediaCollection mediaCollection { get; }
+        void close();
     }
 
     /// <summary>
@@ -54,6 +55,14 @@ namespace WMPLib
             string file = Environment.GetEnvironmentVariable("WMP_LIBRARY");
             if (!string.IsNullOrEmpty(file) && File.Exists(file))
                 items.AddRange(XElement.Load(file).Elements("media").Select(m => new Media(m)));
+        }
+
+        /// <summary>
+        /// Lets the library's items go.
+        /// </summary>
+        public void close()
+        {
+            items.Clear();
         }
 
         public IWMPMediaCollection mediaCollection

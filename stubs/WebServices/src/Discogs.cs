@@ -9,9 +9,9 @@ using System.Xml.Linq;
 namespace WebServices
 {
     /// <summary>
-    /// /search (type all or artists, q, page of 20): exactresults (artists whose Discogs name is q)
-    /// and searchresults (releases whose artist, title and track titles hold every word of q, then
-    /// artists whose name does); /release/{id}; /artist/{name}. Images of 150 pixels
+    /// /search (type all or artists, q, page of 20): exactresults (artists whose Discogs name is q;
+    /// left out when there are none) and searchresults (releases whose artist, title and track
+    /// titles hold every word of q, then artists whose name does); /release/{id}; /artist/{name}. Images of 150 pixels
     /// (".../R-150-...") are the catalogue's Discogs images scaled down.
     /// </summary>
     class Discogs
@@ -76,7 +76,6 @@ namespace WebServices
         private Response Search(Request request)
         {
             string query = request.Arg("q");
-            bool artistsOnly = request.Arg("type") == "artists";
             XElement exact = new XElement("exactresults");
             foreach (XElement artist in catalogue.Artists.Where(a => string.Equals(DiscogsName(Catalogue.Attr(a, "name")), query.Trim(), StringComparison.OrdinalIgnoreCase)))
                 exact.Add(new XElement("result", new XAttribute("num", exact.Elements().Count() + 1), new XAttribute("type", "artist"),
@@ -84,9 +83,8 @@ namespace WebServices
                     new XElement("uri", ArtistUri(Catalogue.Attr(artist, "name")))));
 
             List<XElement> found = new List<XElement>();
-            if (!artistsOnly)
-                found.AddRange(catalogue.Releases.Where(r => Catalogue.Attr(r, "id").Length > 0
-                    && Catalogue.MatchesAll(Catalogue.Text(r) + " " + string.Join(" ", r.Elements("track").Select(t => Catalogue.Attr(t, "title")).ToArray()), query)));
+            found.AddRange(catalogue.Releases.Where(r => Catalogue.Attr(r, "id").Length > 0
+                && Catalogue.MatchesAll(Catalogue.Text(r) + " " + string.Join(" ", r.Elements("track").Select(t => Catalogue.Attr(t, "title")).ToArray()), query)));
             found.AddRange(catalogue.Artists.Where(a => Catalogue.MatchesAll(DiscogsName(Catalogue.Attr(a, "name")), query)));
 
             int page = Math.Max(1, Catalogue.Number(request.Arg("page"), 1));
@@ -111,7 +109,7 @@ namespace WebServices
                         new XElement("summary", Catalogue.Attr(item, "realname") + " " + (string)item.Element("bio")));
                 results.Add(result);
             }
-            return Response.Xml(Resp(new object[] { exact, results }));
+            return Response.Xml(Resp(new object[] { exact.HasElements ? exact : null, results }));
         }
 
         private static XElement Images(XElement item)

@@ -6,7 +6,8 @@ namespace WebServices
 {
     /// <summary>
     /// /ws/1/track/?puid=...&amp;type=xml: the tracks with that PUID, each with its artist and
-    /// release, in the mmd-1.0 metadata; an empty track-list for an unknown PUID.
+    /// release (none for a release without MusicBrainz id), in the mmd-1.0 metadata; an empty
+    /// track-list for an unknown PUID.
     /// </summary>
     class MusicBrainz
     {
@@ -38,7 +39,7 @@ namespace WebServices
                     new XElement(ns + "artist", new XAttribute("id", Catalogue.Attr(artist, "mbid")),
                         new XElement(ns + "name", Catalogue.Attr(artist, "name")),
                         new XElement(ns + "sort-name", Catalogue.Attr(artist, "sort"))),
-                    new XElement(ns + "release-list",
+                    release.Attribute("mbid") == null ? null : new XElement(ns + "release-list",
                         new XElement(ns + "release", new XAttribute("id", Catalogue.Attr(release, "mbid")),
                             new XElement(ns + "title", Catalogue.Attr(release, "title"))))));
             }

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using System.Web;
 using System.Xml.Linq;
 
 namespace WebServices
@@ -27,13 +28,13 @@ namespace WebServices
         {
             if (request.Url.AbsolutePath != "/ofa/1/track" || request.Method != "POST")
                 return null;
-            // The client sends its fields as they are, not URL-encoded: split on '&' and the first '='.
+            // A form body: split on '&' and the first '=', each value URL-decoded.
             Dictionary<string, string> fields = new Dictionary<string, string>();
             foreach (string pair in Encoding.ASCII.GetString(request.Body).Trim().Split('&'))
             {
                 int equals = pair.IndexOf('=');
                 if (equals > 0)
-                    fields[pair.Substring(0, equals)] = pair.Substring(equals + 1);
+                    fields[pair.Substring(0, equals)] = HttpUtility.UrlDecode(pair.Substring(equals + 1));
             }
             string clientId, print;
             if (!fields.TryGetValue("cid", out clientId) || clientId.Length == 0)
