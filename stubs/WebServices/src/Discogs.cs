@@ -11,8 +11,8 @@ namespace WebServices
     /// <summary>
     /// /search (type all or artists, q, page of 20): exactresults (artists whose Discogs name is q;
     /// left out when there are none) and searchresults (releases whose artist, title and track
-    /// titles hold every word of q, then artists whose name does); /release/{id}; /artist/{name}. Images of 150 pixels
-    /// (".../R-150-...") are the catalogue's Discogs images scaled down.
+    /// titles hold every word of q, then artists whose name does); /release/{id}; /artist/{name}.
+    /// Images of 150 pixels (".../R-150-...") are the catalogue's Discogs images scaled down.
     /// </summary>
     class Discogs
     {
