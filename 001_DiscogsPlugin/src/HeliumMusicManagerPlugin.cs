@@ -265,13 +265,13 @@ namespace DiscogsPlugin
             // release date
             try
             {
-                string year2 = xdoc.Element("resp").Element("release").Element("released").Value;
+                string year = xdoc.Element("resp").Element("release").Element("released").Value;
                 // Dates such as "1999-05-01" are cut to the year before the first dash.
-                if (year2.Contains("-"))
+                if (year.Contains("-"))
                 {
-                    year2 = year2.Substring(0, year2.IndexOf('-'));
+                    year = year.Substring(0, year.IndexOf('-'));
                 }
-                res.Album.ReleaseYear = Int32.Parse(year2);
+                res.Album.ReleaseYear = Int32.Parse(year);
             }
             catch(Exception)
             {
@@ -351,7 +351,7 @@ namespace DiscogsPlugin
                               select new
                               {
                                   mTitle = match.Element("title").Value,
-                                  mSummary = match.Element("summary").Value.ToString(),
+                                  mSummary = match.Element("summary").Value,
                                   mURI = match.Element("uri").Value,
                                   mtype = "release"
                               };
@@ -450,20 +450,20 @@ namespace DiscogsPlugin
                                 imageInfo.FullSizeURL = match.uri;
                                 imageInfo.SourceURL = res.URI;
                                 imageInfo.Description = res.Title;
-                                int x;
+                                int width;
                                 // Unparsable dimensions are reported as 0.
-                                if(!Int32.TryParse(match.width, out x))
+                                if(!Int32.TryParse(match.width, out width))
                                 {
-                                    x = 0;
+                                    width = 0;
                                 }
-                                int y;
-                                if(!Int32.TryParse(match.height, out y))
+                                int height;
+                                if(!Int32.TryParse(match.height, out height))
                                 {
-                                    y = 0;
+                                    height = 0;
                                 }
-                                imageInfo.Width = x;
-                                imageInfo.Height = y;
-                                imageInfo.ImageType = (byte)0;
+                                imageInfo.Width = width;
+                                imageInfo.Height = height;
+                                imageInfo.ImageType = 0;
                                 imageInfo.Source = "Discogs";
 
                                 // return it
@@ -625,7 +625,7 @@ namespace DiscogsPlugin
                               select new 
                               {
                                   mTitle = match.Element("title").Value,
-                                  mSummary = match.Element("summary").Value.ToString(),
+                                  mSummary = match.Element("summary").Value,
                                   mURI = match.Element("uri").Value,
                                   mtype = "release"
                               };
@@ -848,8 +848,8 @@ namespace DiscogsPlugin
                                         // remove the presenter if they are presenting
                                         // themselves (e.g. an artist presenting their own recording)
                                         // or if they are presented (the Artist)
-                                        bool a = (track.Artist.ToLower().IndexOf("presents") != 0 || track.Artist.ToLower().IndexOf("pres") != 0 || track.Artist.ToLower().IndexOf("pres.") != 0 || track.Artist.ToLower().IndexOf("present") != 0 || track.Artist.ToLower().IndexOf("present.") != 0);
-                                        if (a)
+                                        bool presented = (track.Artist.ToLower().IndexOf("presents") != 0 || track.Artist.ToLower().IndexOf("pres") != 0 || track.Artist.ToLower().IndexOf("pres.") != 0 || track.Artist.ToLower().IndexOf("present") != 0 || track.Artist.ToLower().IndexOf("present.") != 0);
+                                        if (presented)
                                         {
                                             tempArtist = string.Empty; // add nothing                                            
                                         }
@@ -857,8 +857,8 @@ namespace DiscogsPlugin
                                     else if (x.role.ToLower() == "featuring")
                                     {
                                         // remove contributors already in the track artist                                       
-                                        bool a = (track.Artist.ToLower().IndexOf("featuring") >= 0 || track.Artist.ToLower().IndexOf("feat") >= 0 || track.Artist.ToLower().IndexOf("feat.") >= 0 || track.Artist.ToLower().IndexOf("feature") >= 0);
-                                        if (a)
+                                        bool featured = (track.Artist.ToLower().IndexOf("featuring") >= 0 || track.Artist.ToLower().IndexOf("feat") >= 0 || track.Artist.ToLower().IndexOf("feat.") >= 0 || track.Artist.ToLower().IndexOf("feature") >= 0);
+                                        if (featured)
                                         {
                                             tempArtist = string.Empty; // add nothing
                                         }
@@ -928,8 +928,7 @@ namespace DiscogsPlugin
             if (searchFor.ToLower().StartsWith("the "))
             {
                 // format it
-                string searchFor2 = searchFor.Substring(3, searchFor.Length - 3);
-                searchFor = searchFor2 + ", the";
+                searchFor = searchFor.Substring(3, searchFor.Length - 3) + ", the";
             }
 
             searchFor = HttpUtility.UrlEncode(searchFor);
@@ -1063,10 +1062,10 @@ namespace DiscogsPlugin
                 // other links to the artist
                 if (xdoc.Element("resp").Element("artist").Element("urls") != null)
                 {
-                    var url2 = from urlitem in xdoc.Element("resp").Element("artist").Element("urls").Elements("url")
+                    var urls = from urlitem in xdoc.Element("resp").Element("artist").Element("urls").Elements("url")
                                select new { name = urlitem.Value };
 
-                    foreach (var item in url2)
+                    foreach (var item in urls)
                     {
                         mRes.Artist.URLList.Add(item.name);
                     }
