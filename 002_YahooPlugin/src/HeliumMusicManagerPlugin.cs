@@ -32,33 +32,33 @@ namespace YahooPlugin
 
         private YahooImageRequest GetRequest(string query, int page)
         {
-            YahooImageRequest reqy = new YahooImageRequest();
-            reqy.ApplicationId = "YOUR_YAHOO_APPLICATION_ID";
-            reqy.Start = page;
-            reqy.ResultCount = MAX_YAHOO_RESULTS;
-            reqy.IsAdultOk = true;
-            reqy.Query = query;
-            reqy.SearchType = YahooSearchType.Any;
-            reqy.Coloration = Com.RenmeTro.YahooAPI.Coloration.Any;
+            YahooImageRequest request = new YahooImageRequest();
+            request.ApplicationId = "YOUR_YAHOO_APPLICATION_ID";
+            request.Start = page;
+            request.ResultCount = MAX_YAHOO_RESULTS;
+            request.IsAdultOk = true;
+            request.Query = query;
+            request.SearchType = YahooSearchType.Any;
+            request.Coloration = Com.RenmeTro.YahooAPI.Coloration.Any;
 
-            return reqy;
+            return request;
         }
 
         private void DownloadResults(int page, string expression, IBradevexPluginCallback callback)
         {
-            YahooImageRequest reqy = GetRequest(expression, page);
-            YahooImageResponse res = reqy.GetResponse();
+            YahooImageRequest request = GetRequest(expression, page);
+            YahooImageResponse res = request.GetResponse();
             BradevexImageMatchInfo info = new BradevexImageMatchInfo();
             // A null response or image list means the host receives no notifications for this
             // page.
             if (res != null && res.Images != null)
-                foreach (YahooImage i in res.Images )
+                foreach (YahooImage image in res.Images )
                 {
                     //Update thumbnail data
-                    i.GetThumbnailImage();
+                    image.GetThumbnailImage();
 
                     //Extract URL
-                    string imageUrl =i.Thumbnail.Url;
+                    string imageUrl =image.Thumbnail.Url;
                     // GetTempPath ends with a separator, so plain concatenation works; ".jpg" is
                     // always appended, so "x.png" becomes "x.png.jpg", and two results with the
                     // same file name overwrite each other.
@@ -69,20 +69,20 @@ namespace YahooPlugin
                     {
 
                         info.ThumbnailFile = imageFile;
-                        info.FullSizeURL = i.Url;
-                        info.SourceURL = i.ClickUrl;
-                        info.Description = i.Summary;
+                        info.FullSizeURL = image.Url;
+                        info.SourceURL = image.ClickUrl;
+                        info.Description = image.Summary;
 
                         int width;
                         // A missing or non-numeric width is reported as 0 rather than failing the
                         // result.
-                        if (int.TryParse(i.Width, out width))
+                        if (int.TryParse(image.Width, out width))
                             info.Width = width;
                         else
                             info.Width = 0;
                         
                         int height;
-                        if (int.TryParse(i.Height, out height))
+                        if (int.TryParse(image.Height, out height))
                             info.Height = height;
                         else 
                             info.Height = 0;                        

@@ -12,9 +12,7 @@ namespace YahooPlugin
             string yahooUrl = string.Format("http://search.yahooapis.com/ImageSearchService/V1/imageSearch?appid=YOUR_APP_ID&query={0}",
                     System.Web.HttpUtility.UrlEncode(title));
             //Get result of web page
-            string content = RenbeZo.WebUtils.GetHtml(yahooUrl);
-            
-            return content;
+            return RenbeZo.WebUtils.GetHtml(yahooUrl);
 		}
     }
 }
