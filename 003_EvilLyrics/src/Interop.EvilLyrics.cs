@@ -108,7 +108,7 @@ namespace EvilLyrics {
     /// </summary>
     [ComImportAttribute()]
     [GuidAttribute("3C9A2529-A55E-40E4-8C0B-ADDEC0516C07")]
-    [TypeLibTypeAttribute(((short)(16)))]
+    [TypeLibTypeAttribute(TypeLibTypeFlags.FHidden)]
     public interface LyricsRequest {
         
         [DispId(1610809344)]
@@ -187,7 +187,7 @@ namespace EvilLyrics {
     }
     
     [GuidAttribute("97ABDD55-CAF3-43CD-8B14-FA607FB1EC7F")]
-    [TypeLibTypeAttribute(((short)(4304)))]
+    [TypeLibTypeAttribute(TypeLibTypeFlags.FDispatchable | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDual | TypeLibTypeFlags.FHidden)]
     [ComImportAttribute()]
     public interface _LyricsRequest {
         
@@ -239,7 +239,7 @@ namespace EvilLyrics {
     /// The source raises events through IDispatch by these DispIds, so 1 and 2 must stay as they
     /// are.
     /// </summary>
-    [TypeLibTypeAttribute(((short)(4240)))]
+    [TypeLibTypeAttribute(TypeLibTypeFlags.FDispatchable | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FHidden)]
     [GuidAttribute("E8CE90D5-24A9-42E8-8C0D-9BD39FF6ECC1")]
     [InterfaceTypeAttribute(ComInterfaceType.InterfaceIsIDispatch)]
     [ComImportAttribute()]
@@ -258,7 +258,7 @@ namespace EvilLyrics {
     /// The events of __LyricsRequest as .NET events; __LyricsRequest_EventProvider connects them.
     /// </summary>
     [ComEventInterfaceAttribute(typeof(__LyricsRequest), typeof(__LyricsRequest_EventProvider))]
-    [TypeLibTypeAttribute(((short)(16)))]
+    [TypeLibTypeAttribute(TypeLibTypeFlags.FHidden)]
     [ComVisibleAttribute(false)]
     public interface __LyricsRequest_Event {
         
@@ -333,27 +333,11 @@ namespace EvilLyrics {
         
         private void Init() {
             IConnectionPoint pCP = null;
-            System.Guid g = new System.Guid(new byte[] {
-                        213,
-                        144,
-                        206,
-                        232,
-                        169,
-                        36,
-                        232,
-                        66,
-                        140,
-                        13,
-                        155,
-                        211,
-                        159,
-                        246,
-                        236,
-                        193});
+            System.Guid g = typeof(__LyricsRequest).GUID;
             // If the object has no connection point for this interface id, the failing HRESULT
             // surfaces as an exception. m_ConnectionPoint and the list then stay null.
             this.m_ConnectionPointContainer.FindConnectionPoint(ref g, out pCP);
-            this.m_ConnectionPoint = ((IConnectionPoint)(pCP));
+            this.m_ConnectionPoint = pCP;
             this.m_aEventSinkHelpers = new System.Collections.ArrayList();
         }
         
@@ -375,7 +359,7 @@ namespace EvilLyrics {
                 // Advise runs before the delegate is stored, so an event arriving in between hits
                 // the null check in the sink and is dropped. If Advise throws, the helper is never
                 // added to the list.
-                this.m_ConnectionPoint.Advise(((object)(eventSinkHelper)), out cookie);
+                this.m_ConnectionPoint.Advise(eventSinkHelper, out cookie);
                 eventSinkHelper.m_dwCookie = cookie;
                 eventSinkHelper.m_LyricsStatusDelegate = handler;
                 this.m_aEventSinkHelpers.Add(eventSinkHelper);
@@ -438,7 +422,7 @@ namespace EvilLyrics {
                 // Advise runs before the delegate is stored, so an event arriving in between hits
                 // the null check in the sink and is dropped. If Advise throws, the helper is never
                 // added to the list.
-                this.m_ConnectionPoint.Advise(((object)(eventSinkHelper)), out cookie);
+                this.m_ConnectionPoint.Advise(eventSinkHelper, out cookie);
                 eventSinkHelper.m_dwCookie = cookie;
                 eventSinkHelper.m_LyricsReceivedDelegate = handler;
                 this.m_aEventSinkHelpers.Add(eventSinkHelper);
