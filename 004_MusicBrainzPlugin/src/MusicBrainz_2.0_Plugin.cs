@@ -101,9 +101,7 @@ namespace MusicBrainzPlugin
 
             UTF8Encoding encoding = new UTF8Encoding();
 
-            string constructedString = encoding.GetString(characters);
-
-            return (constructedString);
+            return encoding.GetString(characters);
         }
 
         /// <summary>
@@ -116,9 +114,7 @@ namespace MusicBrainzPlugin
 
             UTF8Encoding encoding = new UTF8Encoding();
 
-            Byte[] byteArray = encoding.GetBytes(pXmlString);
-
-            return byteArray;
+            return encoding.GetBytes(pXmlString);
 
         }
         #endregion
@@ -217,16 +213,16 @@ namespace MusicBrainzPlugin
                             pluginTrack.SortArtist = track.artistSort;
                             pluginTrack.Album = track.release;
                             pluginTrack.Title = track.title;
-                            int millseconds = 0;
+                            int milliseconds = 0;
                             // Duration is in milliseconds; an empty or non-numeric value becomes
                             // 0.
-                            if (!Int32.TryParse(track.duration, out millseconds))
+                            if (!Int32.TryParse(track.duration, out milliseconds))
                             {
-                                millseconds = 0;
+                                milliseconds = 0;
                             }
                             // Integer division truncates to whole seconds, e.g. 215999 ms gives
                             // 215.
-                            pluginTrack.Duration = millseconds / 1000;
+                            pluginTrack.Duration = milliseconds / 1000;
                         }
                         else
                         {
@@ -267,19 +263,13 @@ namespace MusicBrainzPlugin
             SearchResultItem pluginResult = new SearchResultItem();
             pluginResult.Title = "MusicBrainz results";
 
-            string trackXML = null;
-
             MemoryStream memoryStream = new MemoryStream();
             XmlSerializer xs = new XmlSerializer(typeof(MBTrackResult));
             XmlTextWriter xmlTextWriter = new XmlTextWriter(memoryStream, Encoding.UTF8);
             xs.Serialize(xmlTextWriter, result);
-            // XmlTextWriter writes into the same MemoryStream, so BaseStream is that stream;
-            // ToArray returns its bytes even after the position has moved, and the UTF-8 preamble
-            // written by the writer is kept in the string.
-            memoryStream = (MemoryStream)xmlTextWriter.BaseStream;
-            trackXML = this.UTF8ByteArrayToString(memoryStream.ToArray());
-
-            pluginResult.Data = trackXML;
+            // ToArray returns the stream's bytes even after the position has moved, and the UTF-8
+            // preamble written by the writer is kept in the string.
+            pluginResult.Data = this.UTF8ByteArrayToString(memoryStream.ToArray());
 
             ipr.SearchResults.ResultList.Add(pluginResult);
             return ipr.toXML();
@@ -296,27 +286,25 @@ namespace MusicBrainzPlugin
 
             XmlSerializer xs = new XmlSerializer(typeof(MBTrackResult));
             MemoryStream memoryStream = new MemoryStream(StringToUTF8ByteArray(data));
-            XmlTextWriter xmlTextWriter = new XmlTextWriter(memoryStream, Encoding.UTF8);
 
-            // Reads straight from the stream; the XmlTextWriter above is never written to.
             pluginResult = (MBTrackResult)xs.Deserialize(memoryStream);
 
-            BradevexPluginResult IntPlugRes = new BradevexPluginResult();
+            BradevexPluginResult res = new BradevexPluginResult();
             // IsEmpty is forced to false and the album title left empty, because each track
             // carries its own album.
-            IntPlugRes.Album.IsEmpty = false;
-            IntPlugRes.Album.Title = string.Empty;
+            res.Album.IsEmpty = false;
+            res.Album.Title = string.Empty;
 
-            foreach (MBTrack iTrack in pluginResult.MBTracks)
+            foreach (MBTrack track in pluginResult.MBTracks)
             {
                 TrackResult tr = new TrackResult();
-                tr.Album = iTrack.Album;
-                tr.Artist = iTrack.Artist;
-                tr.Title = iTrack.Title;
-                tr.SortArtist = iTrack.SortArtist;
-                IntPlugRes.Album.TrackList.Add(tr);
+                tr.Album = track.Album;
+                tr.Artist = track.Artist;
+                tr.Title = track.Title;
+                tr.SortArtist = track.SortArtist;
+                res.Album.TrackList.Add(tr);
             }
-            return IntPlugRes.toXML();
+            return res.toXML();
         }
 
         #endregion
