@@ -15,7 +15,7 @@ namespace GoogleImagePlugin
         #region Constants
         internal const string SEARCH_URL = "http://ajax.googleapis.com/ajax/services/search/images";
         /// <summary>
-        /// The unit of a page is not shown to be this value; callers step pages by their own count.
+        /// The results one page holds (rsz=large).
         /// </summary>
         internal const int ITEM_PER_PG = 8;
         #endregion
@@ -181,9 +181,9 @@ namespace GoogleImagePlugin
             JObject googleSearch = JsonConvert.DeserializeObject(content) as JObject;
             // A response without responseData.results throws here, so no partial results get
             // added.
-            foreach (JToken v in googleSearch["responseData"]["results"].Children())
+            foreach (JToken item in googleSearch["responseData"]["results"].Children())
             {
-                GoogleImage img = CreateResult(v);
+                GoogleImage img = CreateResult(item);
                 // Rank counts from startPosition + 1; with start 8 the first hit is ranked 9.
                 img.Rank = searchPosition + (rank++);
                 resultList.Add(img);

@@ -32,7 +32,7 @@ namespace GoogleImagePlugin
 			search.AllWords.Add(searchexpr);
 
 			// A page holds 8 results, so page n asks for offset n * 8: page 0 starts at 0 and page 1 at 8.
-			search.grabData(page * 8);
+			search.grabData(page * GoogleImageSearch.ITEM_PER_PG);
 			// One info object is reused for every match, so the callback must copy what it needs
 			// before it returns.
 			BradevexImageMatchInfo imageInfo = new BradevexImageMatchInfo();
@@ -51,8 +51,8 @@ namespace GoogleImagePlugin
 					imageInfo.FullSizeURL = image.Url.ToString();
 					imageInfo.SourceURL = image.Url.ToString();
 					imageInfo.Description = image.Description;
-	                imageInfo.Width = (int)image.Width;
-	                imageInfo.Height = (int)image.Height;
+	                imageInfo.Width = image.Width;
+	                imageInfo.Height = image.Height;
                     // Artist searches are also tagged as album covers.
                     imageInfo.ImageType = (byte)BradevexPictureType.Front;
 	                imageInfo.Source = "Google";
