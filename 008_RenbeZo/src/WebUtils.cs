@@ -76,11 +76,6 @@ namespace RenbeZo
                         resultingFilename = Path.ChangeExtension(resultingFilename, ".png");
                     img.Save(resultingFilename);
                 }
-                catch (Exception)
-                {
-                    //some unknown image format, return an exception
-                    throw;
-                }
                 finally
                 {
                     img.Dispose();
