@@ -12,11 +12,9 @@ namespace ImGenPUID
         {
             try
             {
-                ImGenPUID.PUIDExtractor extractor = new ImGenPUID.PUIDExtractor();
-                ImGenPUID.MetaData information = new ImGenPUID.MetaData();
-                ImGenPUID.MipRequest fingerprint = new ImGenPUID.MipRequest();
-                
-                fingerprint = extractor.GetFingerprint(filename, information);
+                PUIDExtractor extractor = new PUIDExtractor();
+                MetaData information = new MetaData();
+                MipRequest fingerprint = extractor.GetFingerprint(filename, information);
                 return extractor.FetchPuid(fingerprint);
             }
             catch (Exception ex)

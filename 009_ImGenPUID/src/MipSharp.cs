@@ -88,39 +88,39 @@ namespace ImGenPUID
 
                 int sampleRate = ((buffer[0x18] + (buffer[0x19] << 8)) + (buffer[0x1a] << 0x10)) + (buffer[0x1b] << 0x18);
                 int bitsPerSample = buffer[0x22] + (buffer[0x23] << 8);
-                if (bitsPerSample != 0x10)
+                if (bitsPerSample != 16)
                 {
                     throw new Exception("Only sample rate of 16 bits is supported");
                 }
 
                 // Jumps to the chunk right after fmt.
-                stream.Seek((long)(0x24 + fmtExtraSize), SeekOrigin.Begin);
+                stream.Seek(36 + fmtExtraSize, SeekOrigin.Begin);
 
-                byte[] buffer2 = new byte[8];
-                if (stream.Read(buffer2, 0, 8) != 8)
+                byte[] chunkHeader = new byte[8];
+                if (stream.Read(chunkHeader, 0, 8) != 8)
                 {
                     throw new Exception("");
                 }
 
                 // An optional fact chunk is skipped by assuming a 12-byte chunk (8-byte header
                 // plus 4 bytes) and reading the next header.
-                if ((buffer2[0] == 0x66) && (buffer2[1] == 0x61) && ((buffer2[2] == 0x63) && (buffer2[3] == 0x74)))
+                if ((chunkHeader[0] == 0x66) && (chunkHeader[1] == 0x61) && ((chunkHeader[2] == 0x63) && (chunkHeader[3] == 0x74)))
                 {
-                    stream.Seek((long)((0x24 + fmtExtraSize) + 12), SeekOrigin.Begin);
-                    if (stream.Read(buffer2, 0, 8) != 8)
+                    stream.Seek(36 + fmtExtraSize + 12, SeekOrigin.Begin);
+                    if (stream.Read(chunkHeader, 0, 8) != 8)
                     {
                         throw new Exception("File is corrupt");
                     }
                 }
 
-                if (((buffer2[0] != 100) || (buffer2[1] != 0x61)) || ((buffer2[2] != 0x74) || (buffer2[3] != 0x61)))
+                if (((chunkHeader[0] != 100) || (chunkHeader[1] != 0x61)) || ((chunkHeader[2] != 0x74) || (chunkHeader[3] != 0x61)))
                 {
                     throw new Exception("No data block found");
                 }
 
                 // Little-endian byte count of the data chunk. The read position is now at the
                 // first sample.
-                int dataSize = (((buffer2[4] + (buffer2[5] << 8)) + (buffer2[6] << 0x10)) + (buffer2[7] << 0x18));
+                int dataSize = (((chunkHeader[4] + (chunkHeader[5] << 8)) + (chunkHeader[6] << 0x10)) + (chunkHeader[7] << 0x18));
                 // The sample rate is cut to whole kHz before dividing, so 44100 Hz counts as 44.
                 // With 1,764,000 stereo bytes: 1,764,000 / 2 / 44 = 20,045, then halved to 10,022
                 // ms.
@@ -130,7 +130,7 @@ namespace ImGenPUID
                     durationMs /= 2L;
                 }
 
-                int seconds = 0x87;
+                int seconds = 135;
                 // This is the byte count of 135 seconds of 16-bit audio. At 44100 Hz stereo it is
                 // 135 * 44100 * 2 * 2 = 23,814,000 bytes, so longer files send a truncated print
                 // while keeping their full duration.
@@ -140,24 +140,17 @@ namespace ImGenPUID
                     dataSize = count;
                 }
 
-                try
+                byte[] data = new byte[dataSize];
+                // A short read means the header claims more data than the file holds.
+                if (stream.Read(data, 0, dataSize) != dataSize)
                 {
-                    byte[] data = new byte[dataSize];
-                    // A short read means the header claims more data than the file holds.
-                    if (stream.Read(data, 0, dataSize) != dataSize)
-                    {
-                        throw new Exception("File is corrupt");
-                    }
-                    // The size passed is in 16-bit samples (bytes >> 1), counted across all
-                    // channels. The stereo flag is 1 only for two channels.
-                    // The print stays in libofa's own buffer: it is copied, never freed here.
-                    fingerprint = Marshal.PtrToStringAnsi(PUIDExtractor.OfaCreatePrint(data, 0, (int)(((long)dataSize) >> 1), sampleRate, (channels == 2) ? 1 : 0));
-                    duration = durationMs;
+                    throw new Exception("File is corrupt");
                 }
-                catch (Exception)
-                {
-                    throw;
-                }
+                // The size passed is in 16-bit samples (bytes >> 1), counted across all
+                // channels. The stereo flag is 1 only for two channels.
+                // The print stays in libofa's own buffer: it is copied, never freed here.
+                fingerprint = Marshal.PtrToStringAnsi(PUIDExtractor.OfaCreatePrint(data, 0, dataSize >> 1, sampleRate, (channels == 2) ? 1 : 0));
+                duration = durationMs;
             }
 		}
 
@@ -183,7 +176,7 @@ namespace ImGenPUID
 				Artist = metaData.Artist,
 				BitRate = 0,
 				ClientId = CLIENT_ID,
-				ClientVersion = "0.0.1",
+				ClientVersion = CLIENT_VERSION,
 				Duration = duration,
 				Fingerprint = fingerprint,
 				Format = "wav",
@@ -202,14 +195,14 @@ namespace ImGenPUID
 		/// </summary>
 		public string GetDllVersion()
 		{
-			IntPtr ptr = Marshal.AllocHGlobal(4);
-			IntPtr ptr2 = Marshal.AllocHGlobal(4);
-			IntPtr ptr3 = Marshal.AllocHGlobal(4);
-			OfaGetVersion(ptr, ptr2, ptr3);
-			string version = Marshal.ReadInt32(ptr) + "." + Marshal.ReadInt32(ptr2) + "." + Marshal.ReadInt32(ptr3);
-			Marshal.FreeHGlobal(ptr);
-			Marshal.FreeHGlobal(ptr2);
-			Marshal.FreeHGlobal(ptr3);
+			IntPtr major = Marshal.AllocHGlobal(4);
+			IntPtr minor = Marshal.AllocHGlobal(4);
+			IntPtr rev = Marshal.AllocHGlobal(4);
+			OfaGetVersion(major, minor, rev);
+			string version = Marshal.ReadInt32(major) + "." + Marshal.ReadInt32(minor) + "." + Marshal.ReadInt32(rev);
+			Marshal.FreeHGlobal(major);
+			Marshal.FreeHGlobal(minor);
+			Marshal.FreeHGlobal(rev);
 			return version;
 		}
 
@@ -240,8 +233,8 @@ namespace ImGenPUID
             }
             Stream responseStream = response.GetResponseStream();
 
-            string str = new StreamReader(responseStream).ReadToEnd();
-            if (str == "")
+            string reply = new StreamReader(responseStream).ReadToEnd();
+            if (reply == "")
             {
                 response.Close();
                 throw new Exception("Empty result");
@@ -251,7 +244,7 @@ namespace ImGenPUID
             document.XmlResolver = null;
             try
             {
-                document.LoadXml(str);
+                document.LoadXml(reply);
                 XmlNamespaceManager nsmgr = new XmlNamespaceManager(document.NameTable);
                 // The reply elements live in this namespace; without the prefix the XPath would
                 // match nothing.
@@ -486,7 +479,7 @@ namespace ImGenPUID
 			// Values are URL-encoded, so a fingerprint's '+' or metadata's '&' and '=' reach the
 			// service as they are. The enc field is always sent empty and the Encoding property is
 			// not used.
-			string str = "cid={0}&cvr={1}&fpt={2}&rmd={3}&brt={4}&fmt={5}&dur={6}&art={7}&ttl={8}&alb={9}&tnm={10}&gnr={11}&yrr={12}&enc=&\r\n";
+			string template = "cid={0}&cvr={1}&fpt={2}&rmd={3}&brt={4}&fmt={5}&dur={6}&art={7}&ttl={8}&alb={9}&tnm={10}&gnr={11}&yrr={12}&enc=&\r\n";
 			object[] args = new object[13];
 			args[0] = HttpUtility.UrlEncode(this.clientId);
 			args[1] = HttpUtility.UrlEncode(this.clientVersion);
@@ -502,7 +495,7 @@ namespace ImGenPUID
 			args[10] = this.track;
 			args[11] = HttpUtility.UrlEncode(this.genre);
 			args[12] = HttpUtility.UrlEncode(this.year);
-			return string.Format(str, args);
+			return string.Format(template, args);
 		}
 	}
 
