@@ -116,7 +116,7 @@ namespace BackEnd.Tests
             Assert.Equal("3.03", library.CurrentDBVersion());
             Assert.Equal("3.03", Sql("SELECT version FROM `" + database + "`.schema_version"));
             // The tracks table is back, with a column for each field of the importers' record.
-            Assert.Equal((long)typeof(HMMDatbaseTrack).GetProperties().Length + 1,
+            Assert.Equal((long)typeof(HMMDatabaseTrack).GetProperties().Length + 1,
                 Sql("SELECT COUNT(*) FROM information_schema.columns WHERE table_schema = '" + database + "' AND table_name = 'tracks'"));
             Assert.Equal(new string[] { "1025: Upgrading database " + database, "1025: Storing version 3.03" }, notifications.Received);
 

@@ -231,7 +231,7 @@ namespace imp_Winamp
             int count = 0;
             foreach (NDETrack track in tracks)
             {
-                HMMDatbaseTrack aTrack = new HMMDatbaseTrack();
+                HMMDatabaseTrack aTrack = new HMMDatabaseTrack();
 
                 int rating;
                 // A missing rating comes back as -1 and maps to 0.

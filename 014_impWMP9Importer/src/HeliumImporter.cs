@@ -214,7 +214,7 @@ namespace imp_WMP9Importer
 
                 if (isFile)
                 {
-                    RenbeZo.Helium.DB.Import.HMMDatbaseTrack dTrack = new RenbeZo.Helium.DB.Import.HMMDatbaseTrack();
+                    RenbeZo.Helium.DB.Import.HMMDatabaseTrack dTrack = new RenbeZo.Helium.DB.Import.HMMDatabaseTrack();
 
                     //set the rating: falls back to user rating if rating fails:
                     int numRating = getInteger(WMF_RATING, media);

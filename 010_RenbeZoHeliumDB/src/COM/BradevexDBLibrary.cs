@@ -20,7 +20,7 @@ namespace RenbeZo.Helium.DB.COM
         /// <summary>
         /// Returned by CurrentDBVersion; it is not read from the database.
         /// </summary>
-        const string CurrentVersion = "3.03";
+        const string CurrentVersion = Manager.CurrentVersion;
 
         private const int WM_USER = 1024;
 
@@ -32,7 +32,6 @@ namespace RenbeZo.Helium.DB.COM
 
         HMMImporterFramework importerFramework;
 
-        // private Manager, private HMMImporterFramework
         public BradevexDBLibrary()
         {
             importerFramework = new HMMImporterFramework();
@@ -179,9 +178,7 @@ namespace RenbeZo.Helium.DB.COM
         {
             if (_sqlManager != null)
             {
-                bool val = true;
-
-                return val;
+                return true;
             }
 
             lastErrorMessage = "_sqlManager not assigned";
@@ -202,9 +199,9 @@ namespace RenbeZo.Helium.DB.COM
             return CurrentVersion;
         }
 
-        public void SetNotificationObject(IBradevexDBNotificationObject notificationObbject)
+        public void SetNotificationObject(IBradevexDBNotificationObject notificationObject)
         {
-            internalNotificationObject = notificationObbject;
+            internalNotificationObject = notificationObject;
         }
 
         /// <summary>
@@ -235,7 +232,7 @@ namespace RenbeZo.Helium.DB.COM
             HMMImporter importer;
             // The index follows the order of the loaded cache, and an index out of range throws
             // back to the COM caller.
-            importer = (HMMImporter)importerFramework.getImporter(index);
+            importer = importerFramework.getImporter(index);
             // Copied into a separate COM-visible object so the internal HMMImporter type is never
             // marshalled.
             BradevexDBImporter comImporter = new BradevexDBImporter();

@@ -73,7 +73,7 @@ namespace RenbeZo.Helium.DB.COM
 
 
         [DispId(11)]
-        void SetNotificationObject(IBradevexDBNotificationObject notificationObbject);
+        void SetNotificationObject(IBradevexDBNotificationObject notificationObject);
 
 
         // the number of importer dlls available

@@ -42,7 +42,7 @@ namespace IMDBComLibrary
 
         //---------------------------------------------------------
         // From our loaded assemblies, lets load
-        // an isntance of the type requested
+        // an instance of the type requested
         //---------------------------------------------------------
         private static Object loadType(string fileName, string typeToLoad)
         {
@@ -53,14 +53,14 @@ namespace IMDBComLibrary
             {
                 // LoadFile needs an absolute path, and an assembly loaded this way stays in the
                 // process until it exits.
-                Assembly assemblyObj = System.Reflection.Assembly.LoadFile(fileName);
+                Assembly assembly = Assembly.LoadFile(fileName);
 
                 // get list of types in each dll file
-                foreach (Type mycls in assemblyObj.GetTypes())
+                foreach (Type type in assembly.GetTypes())
                 {
-                    if (mycls.Name == typeToLoad)
+                    if (type.Name == typeToLoad)
                     {
-                        instance = Activator.CreateInstance(mycls);
+                        instance = Activator.CreateInstance(type);
                         return instance;
                     }
                 }
@@ -136,7 +136,7 @@ namespace IMDBComLibrary
         {
             // Throws ArgumentOutOfRangeException for an index outside 0 to importerCount() minus
             // one.
-            return (HMMImporter)importerCache[index];
+            return importerCache[index];
         }
 
         // method to load a given dll, and then import with it

@@ -1,5 +1,5 @@
 -- The database's schema on Microsoft SQL Server: the schema version, and the tracks that the
--- importers hand over, a column for each field of HMMDatbaseTrack. Run on create and on upgrade:
+-- importers hand over, a column for each field of HMMDatabaseTrack. Run on create and on upgrade:
 -- every statement leaves what is already there alone.
 IF OBJECT_ID('schema_version') IS NULL
 CREATE TABLE schema_version (

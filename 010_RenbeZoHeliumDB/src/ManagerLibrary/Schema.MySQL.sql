@@ -1,5 +1,5 @@
 -- The database's schema on MySQL or MariaDB: the schema version, and the tracks that the
--- importers hand over, a column for each field of HMMDatbaseTrack. Run on create and on upgrade:
+-- importers hand over, a column for each field of HMMDatabaseTrack. Run on create and on upgrade:
 -- every statement leaves what is already there alone.
 CREATE TABLE IF NOT EXISTS schema_version (
     version VARCHAR(16) NOT NULL

@@ -10,11 +10,11 @@ namespace RenbeZo.Helium.DB.Import
         /// <summary>
         /// Never null after construction unless the setter is given null, which makes Count throw.
         /// </summary>
-        private List<HMMDatbaseTrack> trackList;
+        private List<HMMDatabaseTrack> trackList;
 
         public HMMDatabaseRoot()
         {
-            trackList = new List<HMMDatbaseTrack>();
+            trackList = new List<HMMDatabaseTrack>();
         }
 
         /// <summary>
@@ -28,8 +28,8 @@ namespace RenbeZo.Helium.DB.Import
 	    /// inside tracks are not read back into the list.
 	    /// </summary>
 	    [XmlArray("tracks")]
-	    [XmlArrayItem("track", typeof(HMMDatbaseTrack))]
-        public List<HMMDatbaseTrack> TrackList
+	    [XmlArrayItem("track", typeof(HMMDatabaseTrack))]
+        public List<HMMDatabaseTrack> TrackList
         {
             get { return trackList; }
             set { trackList = value; }

@@ -9,7 +9,7 @@ namespace RenbeZo.Helium.DB.Import
     // The <track> element related classes
     //
     [XmlRoot("track")]
-    public class HMMDatbaseTrack
+    public class HMMDatabaseTrack
     {
 
 	    /// <summary>
@@ -99,7 +99,7 @@ namespace RenbeZo.Helium.DB.Import
         {
 	        // serialize object to inner xml string
 	        StringWriter stringWriter = new StringWriter();
-	        XmlSerializer serializer = new XmlSerializer(typeof(HMMDatbaseTrack));
+	        XmlSerializer serializer = new XmlSerializer(typeof(HMMDatabaseTrack));
 	        serializer.Serialize(stringWriter, this);
             return stringWriter.ToString();
         }
