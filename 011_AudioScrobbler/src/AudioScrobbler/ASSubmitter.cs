@@ -22,7 +22,7 @@ namespace AudioScrobbler
 		private short successivefails;
         private bool initialized = false;
         private int NB_RETRIES =3;
-        private Random _r = new Random();
+        private Random random = new Random();
 
 		#region Constructors
 		/// <summary>
@@ -222,11 +222,11 @@ namespace AudioScrobbler
             return resp;
         }
 
-        private string CreateSubmissionXML(ASTrack track, string challenge, string methodeName) 
+        private string CreateSubmissionXML(ASTrack track, string challenge, string methodName) 
         {
             string retval = "<?xml version=\"1.0\" encoding=\"UTF-8\"?>";
             retval += "<methodCall>";
-            retval += "<methodName>" + methodeName + "</methodName>";
+            retval += "<methodName>" + methodName + "</methodName>";
 
             retval += "<params>";
 
@@ -349,7 +349,7 @@ namespace AudioScrobbler
                 return Response.Unreachable;
             }
 
-            int challengeAsInt = (int)((double)(1E+7) + _r.NextDouble() * (double)9E+6);
+            int challengeAsInt = (int)(1E+7 + random.NextDouble() * 9E+6);
             string challenge = challengeAsInt.ToString();
             try
             {
@@ -381,8 +381,7 @@ namespace AudioScrobbler
 			this.userName = userName;
 			this.password = pwdMd5;
             this.initialized = false;
-            HandshakeResponse res = this.handshake();
-		    return res;
+            return this.handshake();
 		}
 
         private string getSubmissionXML(ASTrack track, List<String> tags, string challenge, SubmitType submittype)

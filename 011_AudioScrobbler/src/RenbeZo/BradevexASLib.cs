@@ -169,14 +169,12 @@ namespace RenbeZo
 
         public string getMachineIP()
         {
-            string Str;
-            Str = "";
-            Str = System.Net.Dns.GetHostName();
-            System.Net.IPHostEntry IPEntry = System.Net.Dns.GetHostByName(Str);
-            System.Net.IPAddress[] Addr = IPEntry.AddressList;
-            if (Addr.Length > 0)
+            string hostName = System.Net.Dns.GetHostName();
+            System.Net.IPHostEntry hostEntry = System.Net.Dns.GetHostByName(hostName);
+            System.Net.IPAddress[] addresses = hostEntry.AddressList;
+            if (addresses.Length > 0)
             {
-                return Addr[0].ToString();
+                return addresses[0].ToString();
             }
             return string.Empty;
 
