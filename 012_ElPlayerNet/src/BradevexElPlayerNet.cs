@@ -19,8 +19,8 @@ namespace ElPlayerNet
             string progId = "EvilLyrics.LyricsRequest";
             // A null type means the ProgID is not registered, which is checked before creating the
             // interop class so a missing application does not throw.
-            Type t = Type.GetTypeFromProgID(progId);
-            canUseEvilLyrics = (t != null);
+            Type type = Type.GetTypeFromProgID(progId);
+            canUseEvilLyrics = (type != null);
             availabilityChecked = true;
 
             if (canUseEvilLyrics) {
@@ -63,7 +63,7 @@ namespace ElPlayerNet
         /// The dispatch IDs are the late-bound contract callers use, so they must stay fixed.
         /// </summary>
         [DispId(1)]
-        void FindLyrics(string artist, string album);
+        void FindLyrics(string artist, string title);
 
         [DispId(2)]
         void FinalizeApp();
