@@ -15,7 +15,7 @@ namespace imp_Winamp
         private const string SIGN_INDEX = "NDEINDEX";
         private const string SIGN_TABLE = "NDETABLE";
 
-        #region IHeliumImportInterface Members
+        #region IHMMImportInterface Members
 
         /// <summary>
         /// Maps 1–5 onto 0–255 in steps of 51, so 3 gives 153. Anything else, including -1 for a
@@ -141,10 +141,10 @@ namespace imp_Winamp
             {
                  // Counts every index entry, including entries that are dropped.
                  int i = 0;
-                foreach (NDEIndex ndexIndex in indexes.indexes)
+                foreach (NDEIndex entry in indexes.indexes)
                 { 
                     // Each index offset is the absolute position of a record's first field.
-                    br.BaseStream.Position = ndexIndex.offset; 
+                    br.BaseStream.Position = entry.offset; 
                     NDETrack track = new NDETrack();
         
                     // Read the track details.
@@ -252,11 +252,11 @@ namespace imp_Winamp
                 // Winamp records the size in KB so we need to multiply by 1024!
                 aTrack.FileSize = getInteger(track, "filesize") * 1024;
 
-                aTrack.BPM = (int)getInteger(track, "bpm");
+                aTrack.BPM = getInteger(track, "bpm");
             
                 aTrack.Genre = getString(track, "genre");
              
-                aTrack.CurrentTrack = (Int32)getInteger(track, "trackno");
+                aTrack.CurrentTrack = getInteger(track, "trackno");
                 aTrack.TotalTracks = getInteger(track, "tracks");
                 aTrack.CurrentCD = getInteger(track, "disc");
                 aTrack.TotalCDs = getInteger(track, "discs");
@@ -273,18 +273,18 @@ namespace imp_Winamp
                 aTrack.RelYear = getInteger(track, "year");
                 aTrack.AlbumArtist = getString(track, "albumartist");
 
-                aTrack.PlayCounter = (Int32)getInteger(track, "playcount");
+                aTrack.PlayCounter = getInteger(track, "playcount");
 
 
                 // Send each one individually back up the chain
-                notificationObject.ImportNotification(991, (count + 1).ToString());
+                notificationObject.ImportNotification(HMMImportModel.HMMIMPORT_SETCURRENT, (count + 1).ToString());
                 // Every track sends 991 with its 1-based position, 992 with the total, 990 empty,
                 // then 993 with its XML. For example, the third of ten tracks sends 3 and 10.
-                notificationObject.ImportNotification(992, tracks.Count.ToString());
-                notificationObject.ImportNotification(990, string.Empty);
+                notificationObject.ImportNotification(HMMImportModel.HMMIMPORT_SETTOTAL, tracks.Count.ToString());
+                notificationObject.ImportNotification(HMMImportModel.HMMIMPORT_STATUSUPDATE, string.Empty);
 
 
-                notificationObject.ImportNotification(993, aTrack.toXML());
+                notificationObject.ImportNotification(HMMImportModel.HMMIMPORT_POSTRECORD, aTrack.toXML());
                 count++;
             }
 

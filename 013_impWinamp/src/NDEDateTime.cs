@@ -12,9 +12,8 @@ namespace imp_Winamp
         /// </summary>
         public NDEDateTime(BinaryReader b)
         {
-            int temp;
-            temp = b.ReadInt32();
-            data = new DateTime(1970, 1, 1).AddSeconds((double)temp);
+            int seconds = b.ReadInt32();
+            data = new DateTime(1970, 1, 1).AddSeconds(seconds);
         }
     }
 }

@@ -20,8 +20,7 @@ namespace imp_Winamp
             fieldType = (NDEConstants.NDEFieldType)b.ReadByte();
             unique = b.ReadByte();
             csize = b.ReadByte();
-            char []nameString = new char[csize];
-            nameString = b.ReadChars(csize);
+            char []nameString = b.ReadChars(csize);
             name = new string(nameString);
             ColID = colID;
         }
