@@ -33,9 +33,10 @@ namespace imp_Winamp
         public NDEString(BinaryReader b)
         {
             size = b.ReadInt16();
+            byte[] bytes = new byte[size];
             b.BaseStream.Position = b.BaseStream.Position + 2;
             size = (short)Math.Max(size - 2, 0);
-            byte[] bytes = b.ReadBytes(size);
+            bytes = b.ReadBytes(size);
             data = GetString(bytes, 0, size, true);
         }
     }
