@@ -100,8 +100,8 @@ namespace imp_WMP9Importer
         /// </summary>
         private void getTrackNumber(string attrName, IWMPMedia media, out int current, out int total)
         {
-            int crrnt = -1;
-            int ttl = -1;
+            int currentValue = -1;
+            int totalValue = -1;
             string attribStr = getString(attrName, media);
             // IndexOf > 0 needs at least one character before the slash, so a value like "/12"
             // goes to the else branch, where the whole string fails to parse. TryParse writes 0
@@ -112,16 +112,16 @@ namespace imp_WMP9Importer
                 int idx = attribStr.IndexOf("/");
                 string left = attribStr.Substring(0, idx);
                 string right = attribStr.Substring(idx + 1);
-                Int32.TryParse(left, out crrnt);
-                Int32.TryParse(right, out ttl);
+                Int32.TryParse(left, out currentValue);
+                Int32.TryParse(right, out totalValue);
             }
             else
             {
-                Int32.TryParse(attribStr, out crrnt);
+                Int32.TryParse(attribStr, out currentValue);
             }
 
-            current = crrnt;
-            total = ttl;
+            current = currentValue;
+            total = totalValue;
         }
         private string getString(string attrName, IWMPMedia media)
         {
@@ -214,7 +214,7 @@ namespace imp_WMP9Importer
 
                 if (isFile)
                 {
-                    RenbeZo.Helium.DB.Import.HMMDatabaseTrack dTrack = new RenbeZo.Helium.DB.Import.HMMDatabaseTrack();
+                    HMMDatabaseTrack dTrack = new HMMDatabaseTrack();
 
                     //set the rating: falls back to user rating if rating fails:
                     int numRating = getInteger(WMF_RATING, media);
@@ -317,10 +317,10 @@ namespace imp_WMP9Importer
                     {
                         // These four notifications go out in this order for each track, with the
                         // track XML last. The position sent counts the tracks sent so far.
-                        notificationObject.ImportNotification(991, (++position).ToString());
-                        notificationObject.ImportNotification(992, numValid.ToString());
-                        notificationObject.ImportNotification(990, string.Empty);
-                        notificationObject.ImportNotification(993, dTrack.toXML());
+                        notificationObject.ImportNotification(HMMImportModel.HMMIMPORT_SETCURRENT, (++position).ToString());
+                        notificationObject.ImportNotification(HMMImportModel.HMMIMPORT_SETTOTAL, numValid.ToString());
+                        notificationObject.ImportNotification(HMMImportModel.HMMIMPORT_STATUSUPDATE, string.Empty);
+                        notificationObject.ImportNotification(HMMImportModel.HMMIMPORT_POSTRECORD, dTrack.toXML());
                     }
                 }
             }
