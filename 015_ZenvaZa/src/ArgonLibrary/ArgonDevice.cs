@@ -104,7 +104,7 @@ namespace ArgonLibrary
         }
         #endregion
 
-        #region devie icon
+        #region device icon
         public bool getDeviceIcon(string destinationPath, int deviceIndex)
         {
             _lastIconName = String.Empty;
@@ -112,8 +112,7 @@ namespace ArgonLibrary
             // Enumerates only the first storage and its direct children (levels 0 to 1), and this
             // replaces the cached object dictionary.
             startEnumerate(storageNames[0], 0, 1);
-            List<ArgonObject> objects = new List<ArgonObject>();
-            objects = dictionaryToList();
+            List<ArgonObject> objects = dictionaryToList();
             foreach (ArgonObject theObject in objects)
             {
                 if (theObject.getFilename().Equals(ArgonConstants.DEVICE_ICON + ".fil"))
@@ -522,13 +521,11 @@ namespace ArgonLibrary
         {
             // Returns the id of the first cached object whose filename matches exactly, and null
             // when there is none. The result depends on the last enumeration.
-            string retid = "";
             foreach (ArgonObject theObject in objects.Values)
             {
                 if (theObject.getFilename().Equals(name))
                 {
-                    retid = theObject.getId();
-                    return retid; 
+                    return theObject.getId();
                 }
             }
             return null;
@@ -840,14 +837,14 @@ namespace ArgonLibrary
                 AddToLog(serialNumber);
             }
             catch (Exception) { AddToLog("Could not get serialNumber name"); serialNumber = "Unknown serialNumber"; }
-            uint x;
+            uint level;
             try
             {
                 AddToLog("Getting batteryLevel");
                 // The battery level arrives as a boxed uint. When it is missing or of another
                 // type, the cast throws and the level defaults to 100.
-                x = (uint)props[ArgonConstants.DEVICE_BATTERY_LEVEL];
-                batteryLevel = (int)x;
+                level = (uint)props[ArgonConstants.DEVICE_BATTERY_LEVEL];
+                batteryLevel = (int)level;
                 AddToLog(batteryLevel.ToString());
             }
             catch (Exception) { AddToLog("Could not get batLevel"); batteryLevel = 100; }
@@ -1119,8 +1116,7 @@ namespace ArgonLibrary
             {
                 ArgonConstants.PropVariant outPropVar = new ArgonConstants.PropVariant();
                 outPropVar.variantType = (short)ArgonConstants.VT_DATE;
-                double d = transferObject.ReleaseYear.ToOADate();
-                outPropVar.dateValue = d;
+                outPropVar.dateValue = transferObject.ReleaseYear.ToOADate();
                 IntPtr pptr = Marshal.AllocHGlobal(Marshal.SizeOf(outPropVar));
                 Marshal.StructureToPtr(outPropVar, pptr, false);
                 // Builds the VT_DATE variant in the local layout and copies it into the interop
@@ -1341,10 +1337,10 @@ namespace ArgonLibrary
         {
             // Any earlier playlist with the same ".zpl" file name in the cached object list is
             // deleted first, so the new one replaces it.
-            string test = getPlaylistIdFromName(filename + ".zpl");
-            if (test != null)
+            string existingId = getPlaylistIdFromName(filename + ".zpl");
+            if (existingId != null)
             {
-                deleteObject(test);
+                deleteObject(existingId);
             }
 
 
@@ -1363,9 +1359,9 @@ namespace ArgonLibrary
             // playlist's track order.
             for (int n = 0; n < refObjectIDs.Length; n++)
             {
-                tag_inner_PROPVARIANT test2;
-                ArgonUtilities.StringToPropVariant(refObjectIDs[n].getId(), out test2);
-                albumCollection.Add(ref test2);
+                tag_inner_PROPVARIANT propVarObjId;
+                ArgonUtilities.StringToPropVariant(refObjectIDs[n].getId(), out propVarObjId);
+                albumCollection.Add(ref propVarObjId);
             }
             pValues.SetIPortableDevicePropVariantCollectionValue(ref PortableDevicePKeys.WPD_OBJECT_REFERENCES, albumCollection);
             content.CreateObjectWithPropertiesOnly(pValues, ref newObjectID);

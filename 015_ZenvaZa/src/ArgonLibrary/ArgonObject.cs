@@ -219,28 +219,28 @@ namespace ArgonLibrary
                         objectFormat = "";
                     }
 
-                    UInt32 temp = 0;
+                    UInt32 unsignedValue = 0;
                     if (properties[ArgonConstants.OBJECT_TRACK] != null)
                     {
                         // The unboxing cast needs the stored value to be exactly UInt32; any other
                         // boxed type throws and lands in the catch below.
-                        temp = (UInt32)properties[ArgonConstants.OBJECT_TRACK];
+                        unsignedValue = (UInt32)properties[ArgonConstants.OBJECT_TRACK];
                         // unchecked reinterprets values above int.MaxValue as negative instead of
                         // throwing, for example 4294967295 becomes -1.
-                        track = unchecked((int)temp);
+                        track = unchecked((int)unsignedValue);
                     }
                     else
                     {
                         track = -1;
                     }
 
-                    long templong = 0;
+                    long longValue = 0;
                     if (properties[ArgonConstants.OBJECT_DURATION] != null)
                     {
-                        templong = (long)properties[ArgonConstants.OBJECT_DURATION];
+                        longValue = (long)properties[ArgonConstants.OBJECT_DURATION];
                         // Truncates to 32 bits; durations above int.MaxValue wrap instead of
                         // throwing.
-                        length = unchecked((int)templong);
+                        length = unchecked((int)longValue);
                     }
                     else
                     {
@@ -249,8 +249,8 @@ namespace ArgonLibrary
 
                     if (properties[ArgonConstants.OBJECT_PLAY_COUNT] != null)
                     {
-                        temp = (UInt32)properties[ArgonConstants.OBJECT_PLAY_COUNT];
-                        playCount = unchecked((int)temp);
+                        unsignedValue = (UInt32)properties[ArgonConstants.OBJECT_PLAY_COUNT];
+                        playCount = unchecked((int)unsignedValue);
                     }
                     else
                     {
@@ -259,10 +259,10 @@ namespace ArgonLibrary
 
                     if (properties[ArgonConstants.OBJECT_SIZE] != null)
                     {
-                        templong = (long)properties[ArgonConstants.OBJECT_SIZE];
+                        longValue = (long)properties[ArgonConstants.OBJECT_SIZE];
                         // Sizes of 2 GiB or more wrap to negative or wrong values in the int
                         // field.
-                        size = unchecked((int)templong);
+                        size = unchecked((int)longValue);
                     }
                     else
                     {

@@ -109,8 +109,7 @@ namespace ArgonLibrary
 
             try
             {
-                DateTime result = DateTime.Parse(inStr);
-                return result;
+                return DateTime.Parse(inStr);
             }
             catch (Exception)
             {

@@ -65,9 +65,7 @@ namespace ZenvaZa
             rootFolder.FileName = null;
             rootFolder.ObjectID = null;
 
-            // This list is replaced by dictionaryToList below, so only that returned list matters.
-            List<ArgonObject> foundObjectsList = new List<ArgonObject>();
-            foundObjectsList = argonDevice.dictionaryToList();
+            List<ArgonObject> foundObjectsList = argonDevice.dictionaryToList();
 
             foreach (ArgonObject obj in foundObjectsList)
             {
@@ -75,15 +73,14 @@ namespace ZenvaZa
                 {
                     // Matching is case-insensitive and the first folder named "music" or "my
                     // music" wins; throws if a folder has a null filename.
-                    string str = obj.getFilename();
-                    str = str.ToLower();
-                    if (str.Equals("music"))
+                    string folderName = obj.getFilename().ToLower();
+                    if (folderName.Equals("music"))
                     {
                         rootFolder.FileName = obj.getFilename();
                         rootFolder.ObjectID = obj.getId();
                         break;
                     }
-                    else if (str.Equals("my music"))
+                    else if (folderName.Equals("my music"))
                     {
                         rootFolder.FileName = obj.getFilename();
                         rootFolder.ObjectID = obj.getId();
@@ -111,22 +108,20 @@ namespace ZenvaZa
             myPicturesFolder.FileName = null;
             myPicturesFolder.ObjectID = null;
 
-            List<ArgonObject> foundObjectsList = new List<ArgonObject>();
-            foundObjectsList = argonDevice.dictionaryToList();
+            List<ArgonObject> foundObjectsList = argonDevice.dictionaryToList();
 
             foreach (ArgonObject obj in foundObjectsList)
             {
                 if (obj.getIsFolder())
                 {
-                    string str = obj.getFilename();
-                    str = str.ToLower();
-                    if (str.Equals("pictures"))
+                    string folderName = obj.getFilename().ToLower();
+                    if (folderName.Equals("pictures"))
                     {
                         myPicturesFolder.FileName = obj.getFilename();
                         myPicturesFolder.ObjectID = obj.getId();
                         break;
                     }
-                    else if (str.Equals("my pictures"))
+                    else if (folderName.Equals("my pictures"))
                     {
                         myPicturesFolder.FileName = obj.getFilename();
                         myPicturesFolder.ObjectID = obj.getId();
@@ -362,9 +357,9 @@ namespace ZenvaZa
 
         }
 
-        public void SetNotificationObject(ArgonLibrary.IBradevexNotificationObject notificationObbject)
+        public void SetNotificationObject(ArgonLibrary.IBradevexNotificationObject notificationObject)
         {
-            internalNotificationObject = notificationObbject;
+            internalNotificationObject = notificationObject;
             argonDevice.setNotificationObject(internalNotificationObject);
         }
 

@@ -58,7 +58,7 @@ namespace ZenvaZa
         [DispId(21)]
         BradevexMTPObject GetObjectByID(string objectID);
         [DispId(22)]
-        void SetNotificationObject(ArgonLibrary.IBradevexNotificationObject notificationObbject);
+        void SetNotificationObject(ArgonLibrary.IBradevexNotificationObject notificationObject);
         [DispId(23)]
         void RenameObject(string objectID, string newName);
         [DispId(24)]
