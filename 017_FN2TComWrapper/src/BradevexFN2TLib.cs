@@ -52,9 +52,7 @@ namespace FN2TComWrapper {
                 return ret;
             }
 
-            // This instance is replaced on the next line by the engine's result.
-            ResultSet resultSet = new ResultSet();
-            resultSet = filenameToTag.GetResultSet(template, filename);
+            ResultSet resultSet = filenameToTag.GetResultSet(template, filename);
 
             ret.Album = resultSet.Album;
             ret.AlbumArtist = resultSet.AlbumArtist;
