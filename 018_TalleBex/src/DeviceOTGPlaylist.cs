@@ -50,25 +50,25 @@ namespace TalleBex
                     for (int i = 0; i < playlist.NumberOfTracks; i++)
                     {
                         int trackID = playlist.GetTrackID(i);
-                        SharePodLib.Parsers.iTunesDB.Track trk;
+                        SharePodLib.Parsers.iTunesDB.Track track;
                         try
                         {
                             // A track ID is used as a zero-based index into the device track list.
                             // An ID outside 0..Count-1 marks the playlist as invalid.
                             if (trackID >= 0 && trackID < ipod.Tracks.Count)
                             {
-                                trk = ipod.Tracks[trackID];
+                                track = ipod.Tracks[trackID];
                             }
                             else
                             {
-                                trk = null;
+                                track = null;
                             }
                         }
                         catch (Exception)
                         {
-                            trk = null;
+                            track = null;
                         }
-                        if (trk == null)
+                        if (track == null)
                         {
                             success = false;
                         }
@@ -95,7 +95,7 @@ namespace TalleBex
 
         public OTGPlaylist GetPlaylist(int playlistIndex)
         {
-            return (OTGPlaylist)playlists[playlistIndex];
+            return playlists[playlistIndex];
         }
     }
 }

@@ -70,7 +70,7 @@ namespace TalleBex
 
         public int GetTrackID(int index)
         {
-            return (int)trackIDs[index];
+            return trackIDs[index];
         }
 
         public void Clear()
