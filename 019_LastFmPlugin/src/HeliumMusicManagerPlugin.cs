@@ -124,10 +124,10 @@ namespace LastFmPlugin
 				
 				foreach (var item in query) 
 				{
-                    string artistName = string.Empty;
+                    string album = string.Empty;
  	                // A false result ends the loop, so later matches on this page are not
  	                // reported. The album branch below does the same.
- 	                if ( !processMatch( item.images , item.url, item.name, artistName, 
+ 	                if ( !processMatch( item.images , item.url, item.name, album, 
                                        imageInfo , callback ) )
                     {
                        break; // user cancel or something

@@ -83,14 +83,13 @@ namespace LastFmPlugin
 			
 			
 			
-            CDATA cdata = new CDATA( xdoc.Element("lfm")
+            res.Artist.Biography = new CDATA( xdoc.Element("lfm")
                         	             .Element("artist")
                         	             .Element("bio")
                         	             .Element("content").Value );
-            res.Artist.Biography = cdata;
             
             // get Similar artists
-			// <match> is how "similar" ie not realy a percentage - so we choose ones that are > 60% similar
+			// <match> is how "similar" ie not really a percentage - so we choose ones that are > 60% similar
             string url = string.Format("http://ws.audioscrobbler.com/2.0/?method=artist.getsimilar&artist={0}&api_key=YOUR_LASTFM_API_KEY", 
 			                          HttpUtility.UrlEncode( res.Artist.Name ) );   
             // Similar artists are looked up by the name in the response, not the name that was
@@ -98,13 +97,13 @@ namespace LastFmPlugin
             xdoc = XDocument.Load(url);
             // A fixed "." separator lets a match such as "0.75" parse the same under any culture,
             // including ones that use a comma.
-            NumberFormatInfo ni = new NumberFormatInfo();
-            ni.NumberDecimalSeparator = ".";
+            NumberFormatInfo numberFormat = new NumberFormatInfo();
+            numberFormat.NumberDecimalSeparator = ".";
 		    {
 				// Keeps only matches strictly above 0.6: 0.61 passes, 0.6 does not. Every artist
 				// element needs a match element, or the filter throws.
-				var query2 = from artists in xdoc.Descendants("artist")
-											  .Where((artists) => float.Parse(artists.Element("match").Value, ni)  > 0.6f) 
+				var similarArtists = from artists in xdoc.Descendants("artist")
+											  .Where((artists) => float.Parse(artists.Element("match").Value, numberFormat)  > 0.6f) 
                              select new 
                              {
                              	name = artists.Element("name").Value,
@@ -118,7 +117,7 @@ namespace LastFmPlugin
                              };
 				
 				
-				foreach (var item in query2) 
+				foreach (var item in similarArtists) 
 				{
 				    res.Artist.RelationList.Add( new RenbeZo.RelationItem ( item.name , RelationTypes.relationTypeSimilarArtists));
 				}				
